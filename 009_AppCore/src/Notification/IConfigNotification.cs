@@ -1,0 +1,11 @@
+namespace App.Core.Notification
+{
+    /// <summary>
+    /// OneSignal push identifiers.
+    /// </summary>
+    public interface IConfigNotification
+    {
+        string OneSignalAppId { get;  }
+        string OneSignalGoogleProjectId { get;  }
+    }
+}

@@ -1,0 +1,14 @@
+namespace App.Core.Styles
+{
+	/// <summary>
+	/// Named app theme colors.
+	/// </summary>
+	public enum ColorName
+	{
+		Blue, 
+		Beige,
+		Green, 
+		Red, 
+        Yellow
+	}
+}
