@@ -39,7 +39,7 @@ namespace Ixsavik.DataValidation
 
   /// <summary>
   /// Strength is read-only here. MinimalStrength can be set by callers, and a change raises
-  /// MinimalStrength, Violations and IsValid.
+  /// MinimalStrength, ViolationsMessages and IsValid.
   /// </summary>
   public interface IPasswordValidator : ISyntaxValidator
   {

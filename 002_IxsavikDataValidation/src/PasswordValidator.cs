@@ -62,7 +62,7 @@ namespace Ixsavik.DataValidation
         if (m_strength == value) return;
         m_strength = value;
         RaisePropertyChanged("Strength");
-        RaisePropertyChanged("Violations");
+        RaisePropertyChanged("ViolationsMessages");
         RaisePropertyChanged("IsValid");
       }
     }
@@ -78,7 +78,7 @@ namespace Ixsavik.DataValidation
         if (m_minimalStrength == value) return;
         m_minimalStrength = value;
         RaisePropertyChanged("MinimalStrength");
-        RaisePropertyChanged("Violations");
+        RaisePropertyChanged("ViolationsMessages");
         RaisePropertyChanged("IsValid");
       }
     }

@@ -126,8 +126,8 @@ namespace Ixsavik.DataValidation
       // Nothing to do
       if (Input == null)
       {
-        // A null input leaves IsValid and the messages as they were and only raises "Violations".
-        RaisePropertyChanged("Violations");
+        // A null input leaves IsValid and the messages as they were and only raises "ViolationsMessages".
+        RaisePropertyChanged("ViolationsMessages");
         return;
       }
 
@@ -162,7 +162,7 @@ namespace Ixsavik.DataValidation
       }
       // One message per failed rule, in the order the rules were added.
       ViolationsMessages = messages.ToArray();
-      RaisePropertyChanged("Violations");
+      RaisePropertyChanged("ViolationsMessages");
       // Set after the messages so listeners of IsValid read the new messages.
       _isValid = m_violations.Count == 0;
       RaisePropertyChanged("IsValid");

@@ -1,0 +1,20 @@
+// Stand-in for Android.App.Application: the app's process-wide context.
+using Android.Content;
+
+namespace Android.App
+{
+	public class Application : Context
+	{
+		static Context _context;
+
+		public Application ()
+		{
+			_context = this;
+		}
+
+		/// <summary>The running application, or a plain context where none was created (rule tests).</summary>
+		public static Context Context {
+			get { return _context ?? (_context = new Context ()); }
+		}
+	}
+}
