@@ -4,7 +4,6 @@ using Ixsavik.Language;
 using System.Linq;
 using App.Core.RSSFeedItems;
 using App.Core.Config;
-using App.Core.Shared.Config;
 using App.Core.Comm;
 using App.Core.Notification;
 using Ixsavik;
@@ -15,15 +14,23 @@ using Ixsavik.Platform;
 namespace App.Core {
     /// <summary>
     /// Central app configuration. Per-environment values switch on CurrentProfile, and any profile
-    /// other than STGE or LOCL gets the default branch.
+    /// other than Stage or Development gets the default branch.
     /// </summary>
     public class Settings : Ixsavik.Config, IConfigSQLiteManager, IConfigLanguage, IConfigApi, IConfigQuiz, IConfigNotification,  IConfigSearch, ISupportedLanguages, IConfigRSSFeedItems, IConfigAbout {
+        public Settings() {
+#if DEBUG
+            CurrentProfile = Profile.Development;
+#endif
+        }
+
         /// <summary>
         /// Builds a new dictionary on every read. Keys are language codes and should stay in step
         /// with NewsParsingModes and the values of SupportedLanguages.
         /// </summary>
         public Dictionary<string, string> NewsUrls {
             get{
+                if (CurrentProfile == Profile.Development)
+                    return SupportedLanguages.Values.ToDictionary(lang => lang, lang => BaseUrl + "rss/" + lang + "/");
                 return new Dictionary<string, string>()
                 {
                     {"en", "http://www.swissinfo.ch/service/eng/rssxml/latest-news/rss"},
@@ -57,6 +64,8 @@ namespace App.Core {
 
         public string TamaVideoUrl {
             get {
+                if (CurrentProfile == Profile.Development)
+                    return BaseUrl + "rss/tama/";
                 return "https://www.swissinfo.ch/service/eng/rssxml/vlog-tama/rss";
             }
         }
@@ -134,13 +143,13 @@ namespace App.Core {
 
         public string BaseUrl {
             get {
-                // Only STGE and LOCL have their own hosts. Every other profile goes to the
+                // Only Stage and Development have their own hosts. Every other profile goes to the
                 // production host.
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "https://www.stage.backend.example/";
-                    case Profile.LOCL:
-                        return "http://local.backend.example/";
+                    case Profile.Development:
+                        return "http://localhost:8000/";
                     default:
                         return "https://www.backend.example/";
                 }
@@ -172,9 +181,9 @@ namespace App.Core {
         public string ClientId {
             get {
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "YOUR_STAGE_CLIENT_ID";
-                    case Profile.LOCL:
+                    case Profile.Development:
                         return "YOUR_LOCAL_CLIENT_ID";
                     default:
                         return "YOUR_CLIENT_ID";
@@ -185,9 +194,9 @@ namespace App.Core {
         public string ClientSecret {
             get {
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "YOUR_STAGE_CLIENT_SECRET";
-                    case Profile.LOCL:
+                    case Profile.Development:
                         return "YOUR_LOCAL_CLIENT_SECRET";
                     default:
                         return "YOUR_CLIENT_SECRET";
@@ -198,10 +207,10 @@ namespace App.Core {
         public string StaticBackendUrl {
             get {
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "https://static.stage.backend.example/";
-                    case Profile.LOCL:
-                        return "http://local.backend.example/static/";
+                    case Profile.Development:
+                        return "http://localhost:8000/";
                     default:
                         return "https://static.backend.example/";
                 }
@@ -261,9 +270,9 @@ namespace App.Core {
         public string OneSignalAppId {
             get {
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "YOUR_STAGE_ONESIGNAL_APP_ID";
-                    case Profile.LOCL:
+                    case Profile.Development:
                         return "YOUR_LOCAL_ONESIGNAL_APP_ID";
                     default:
                         return "YOUR_ONESIGNAL_APP_ID";
@@ -274,9 +283,9 @@ namespace App.Core {
         public string OneSignalGoogleProjectId {
             get {
                 switch (CurrentProfile) {
-                    case Profile.STGE:
+                    case Profile.Stage:
                         return "YOUR_STAGE_GOOGLE_PROJECT_ID";
-                    case Profile.LOCL:
+                    case Profile.Development:
                         return "YOUR_LOCAL_GOOGLE_PROJECT_ID";
                     default:
                         return "YOUR_GOOGLE_PROJECT_ID";

@@ -6,7 +6,6 @@ using GalaSoft.MvvmLight.Command;
 
 using Android.Content.PM;
 using Android.App;
-using Android.Content;
 
 namespace App.Core.ViewModel
 {

@@ -8,6 +8,21 @@ using Ixsavik.DataValidation;
 
 namespace App.Core.ViewModel
 {
+    public class MandatoryAccountInfos
+    {
+        public string Username { get; set; }
+        public string Email { get; set; }
+        public string Password { get; set; }
+    }
+
+    public class OptionalAccountInfos
+    {
+        public string Zip { get; set; }
+        public string Country { get; set; }
+        public string BirthYear { get; set; }
+        public string Language { get; set; }
+    }
+
     /// <summary>
     /// Holds sign-up state in two groups: mandatory username, e-mail and password, and optional
     /// country, zip, birth year and language. Each group has its own validity flag. The optional
@@ -32,7 +47,7 @@ namespace App.Core.ViewModel
 
         public AccountCreationInfoViewModel()
         {
-            _supportedLanguages = Config.Instance<ISupportedLanguages>().SupportedLanguages;
+            _supportedLanguages = Ixsavik.Config.Instance<ISupportedLanguages>().SupportedLanguages;
 
             _mandatoryAccountInfos = new MandatoryAccountInfos();
             _optionalAccountInfos = new OptionalAccountInfos();
@@ -422,9 +437,7 @@ namespace App.Core.ViewModel
                 _optionalAccountInfos.BirthYear = value;
                 _birthyearValidator.Input = value;
                 EvalOptionalInfosValidity();
-                // The notification name is "BirthDate" rather than the property's name, so
-                // bindings to "BirthYear" are not told about the change.
-                RaisePropertyChanged("BirthDate");
+                RaisePropertyChanged("BirthYear");
             }
         }
 

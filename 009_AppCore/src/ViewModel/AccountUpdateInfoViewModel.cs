@@ -12,13 +12,9 @@ namespace App.Core.ViewModel
     /// A plain holder for the editable profile fields. Email is kept here too, but no validator
     /// checks it.
     /// </summary>
-    public class AccountInfos
+    public class AccountInfos : OptionalAccountInfos
     {
         public string Email { get; set; }
-        public string Zip { get; set; }
-        public string Country { get; set; }
-        public string BirthYear { get; set; }
-        public string Language { get; set; }
     }
 
     /// <summary>
@@ -39,7 +35,7 @@ namespace App.Core.ViewModel
 
         public AccountUpdateInfoViewModel()
         {
-            _supportedLanguages = Config.Instance<ISupportedLanguages>().SupportedLanguages;
+            _supportedLanguages = Ixsavik.Config.Instance<ISupportedLanguages>().SupportedLanguages;
 
             _accountInfos = new AccountInfos();
 
@@ -273,7 +269,7 @@ namespace App.Core.ViewModel
                 _accountInfos.BirthYear = value;
                 _birthyearValidator.Input = value;
                 EvalValidity();
-                RaisePropertyChanged("BirthDate");
+                RaisePropertyChanged("BirthYear");
             }
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using App.Core.Model;
 using System.Collections.Generic;
-using App.Core.Navigation;
 using App.Core.Styles;
 using System.Linq;
 using App.Core.Comm;

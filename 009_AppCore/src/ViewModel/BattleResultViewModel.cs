@@ -130,7 +130,8 @@ namespace App.Core.ViewModel
 		{
 			Won,
 			Lost,
-			Waiting
+			Waiting,
+			Abandoned
 		}
 
 		public BattleResult PlayerBattleResult {

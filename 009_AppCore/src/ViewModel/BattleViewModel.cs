@@ -6,12 +6,10 @@ using GalaSoft.MvvmLight.Command;
 using App.Core.Model;
 using App.Core.Config;
 using App.Core.Debug;
-using App.Core.Extensions;
 using System.Timers;
 using GalaSoft.MvvmLight;
 using App.Core.Comm;
 using Ixsavik.Threading;
-using Ixsavik.Framework.Extensions;
 
 namespace App.Core.ViewModel
 {
@@ -60,6 +58,7 @@ namespace App.Core.ViewModel
             Config = Ixsavik.Config.Instance<IConfigQuiz>();
 
             Model = model;
+            RaisePropertyChanged(() => OpponentUsername);
             Fight = new Fight();
 
             // The fight is linked to the battle and saved as soon as the view model is built,
@@ -306,7 +305,7 @@ namespace App.Core.ViewModel
             // show first question
             CurrentQuestion = Questions[_currentQuestionIndex];
             // Only QCM questions have their options shuffled, each time one is shown.
-            if (CurrentQuestion.Model.QuestionTypeHelper == QuestionType.QCM) {
+            if (CurrentQuestion.Model.QuestionTypeHelper == QuestionTypeEnum.MULTIPLE) {
                 CurrentQuestion.Model.ShuffleOptions();
             }
 
@@ -485,7 +484,7 @@ namespace App.Core.ViewModel
                 // next step
                 CurrentQuestionIndex++;
                 CurrentQuestion = Questions[_currentQuestionIndex];
-                if (CurrentQuestion.Model.QuestionTypeHelper == QuestionType.QCM) {
+                if (CurrentQuestion.Model.QuestionTypeHelper == QuestionTypeEnum.MULTIPLE) {
                     CurrentQuestion.Model.ShuffleOptions();
                 }
 

@@ -310,7 +310,6 @@ namespace App.Core.ViewModel
                 IsBusy = true;
                 var battleViewModel = new BattleViewModel(await Api.Instance.CreateBattleChallenge(NavigateToNewChallengeUser));
                 (SimpleIoc.Default.GetInstance<INavigationService>() as NavigationService).NavigateTo("BattleMatchPage", battleViewModel, true);
-                SimpleIoc.Default.GetInstance<INavigationService>().NavigateTo("BattleMatchPage", battleViewModel);
                 // The user is cleared only after success, so a retry challenges the same user.
                 NavigateToNewChallengeUser = "";
             }

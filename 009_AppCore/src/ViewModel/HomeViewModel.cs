@@ -9,7 +9,6 @@ using Ixsavik;
 using Ixsavik.Language;
 
 using App.Core.Debug;
-using App.Core.SharedEnums;
 
 namespace App.Core.ViewModel
 {
@@ -68,7 +67,7 @@ namespace App.Core.ViewModel
             {
                 // This is read again on every get, so a language change shows up the next time the
                 // binding asks for it.
-                Dictionary<string, string> languages = Config.Instance<ISupportedLanguages>().SupportedLanguages;
+                Dictionary<string, string> languages = Ixsavik.Config.Instance<ISupportedLanguages>().SupportedLanguages;
                 string currentCulture = Locale.Instance.CultureInfo.Name;
 
                 foreach (var language in languages)

@@ -28,7 +28,7 @@ namespace App.Core.ViewModel
             _accountUpdateInfoViewModel.BirthYear = CurrentUser.Birthyear;
             // With no saved language, the current culture name is used, for example "de-CH". This
             // throws if that name is not among the supported language codes.
-            _accountUpdateInfoViewModel.LanguageCode = string.IsNullOrEmpty(CurrentUser.Language) ? Language.Locale.Instance.CultureInfo.Name : CurrentUser.Language;
+            _accountUpdateInfoViewModel.LanguageCode = string.IsNullOrEmpty(CurrentUser.Language) ? Ixsavik.Language.Locale.Instance.CultureInfo.Name : CurrentUser.Language;
             IsReady = true;
         }
 

@@ -6,7 +6,7 @@ using App.Core;
 
 namespace App.Core.ViewModel
 {
-    public enum QuizStatus {NOT_STARTED, ATTEMPTED, COMPLETED};
+    public enum QuizStatus {NOT_STARTED, ATTEMPTED, COMPLETED, CLOSED};
     
     /// <summary>
     /// Counts a topic's levels by quiz status.

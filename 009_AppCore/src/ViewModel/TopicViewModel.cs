@@ -39,6 +39,7 @@ namespace App.Core.ViewModel
 		public TopicViewModel(Topic topic)
 		{
 			Model = topic;
+			RaisePropertyChanged(() => Model);
 			InitLevels(Model);
 			CompletionViewModel = new TopicCompletionViewModel(this);
 		}

@@ -1,5 +1,3 @@
-using Microsoft.Practices.ServiceLocation;
-
 using GalaSoft.MvvmLight.Ioc;
 
 namespace App.Core.ViewModel
@@ -148,15 +146,5 @@ namespace App.Core.ViewModel
         /// </summary>
         public const string BattleHomeIsChallenge = "BattleHomeIsChallenge";
         #endregion
-
-        /// <summary>
-        /// Runs once, before the first use of the type. It sends the common service locator to the
-        /// same SimpleIoc container that the view models resolve services from, so both lookups see
-        /// the same registrations.
-        /// </summary>
-        static ViewModelLocator()
-        {
-            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
-        }
     }
 }

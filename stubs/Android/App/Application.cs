@@ -1,5 +1,7 @@
 // Stand-in for Android.App.Application: the app's process-wide context.
+using System;
 using Android.Content;
+using Android.Runtime;
 
 namespace Android.App
 {
@@ -12,9 +14,19 @@ namespace Android.App
 			_context = this;
 		}
 
+		public Application (IntPtr javaReference, JniHandleOwnership transfer) : this ()
+		{
+		}
+
 		/// <summary>The running application, or a plain context where none was created (rule tests).</summary>
 		public static Context Context {
 			get { return _context ?? (_context = new Context ()); }
+		}
+
+		public override Context ApplicationContext { get { return this; } }
+
+		public virtual void OnCreate ()
+		{
 		}
 	}
 }

@@ -7,7 +7,7 @@ namespace Java.Util
 	{
 		readonly string _name;
 
-		Locale (string name)
+		public Locale (string name)
 		{
 			_name = name;
 		}
