@@ -100,6 +100,7 @@ namespace App
 			nav.Configure("PageFavoriteFurtherInfos", typeof(FavoriteFurtherInfosActivity));
 			nav.Configure("PageFavoriteFurtherInfo", typeof(FavoriteFurtherInfoActivity));
 			nav.Configure("PageAbout", typeof(AboutActivity));
+			nav.Configure("ChangeLanguagePage", typeof(SelectLanguageActivity));
 
 			// NavigationService
 			if (!SimpleIoc.Default.IsRegistered<INavigationService>()) {

@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.Views;
 using App.Core;
 using App.Fragments;
-using Android.Support.V4.Widget;
 using App.Helpers;
 using Android.Support.V7.App;
 using App.Core.Helpers;

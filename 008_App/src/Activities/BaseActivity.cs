@@ -16,7 +16,6 @@ using Java.Util;
 using Ixsavik.Language;
 using Ixsavik.Storage;
 using GalaSoft.MvvmLight.Ioc;
-using Config.PCL;
 
 namespace App.Activities
 {

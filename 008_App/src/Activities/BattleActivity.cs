@@ -9,9 +9,6 @@ using Android.Views;
 using App.Helpers;
 using Android.Support.V7.App;
 using App.Core.Helpers;
-using Android.Support.V4.Widget;
-using Toolkit.Android;
-using App.Core.Database;
 
 namespace App.Activities
 {

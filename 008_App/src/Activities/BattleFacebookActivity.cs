@@ -5,8 +5,6 @@ using App.Fragments;
 using App.Helpers;
 using Android.Support.V7.App;
 using App.Core;
-using Android.Support.V4.Widget;
-using Toolkit.Android;
 
 namespace App.Activities
 {

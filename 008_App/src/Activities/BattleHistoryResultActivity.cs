@@ -6,9 +6,7 @@ using App.Core.ViewModel;
 using App.Core.Helpers;
 using Android.Support.V7.App;
 using App.Helpers;
-using Android.Support.V4.Widget;
 using App.Core;
-using Toolkit.Android;
 using App.Fragments;
 
 namespace App.Activities

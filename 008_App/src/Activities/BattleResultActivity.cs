@@ -5,13 +5,9 @@ using Android.Content.Res;
 using Android.OS;
 using App.Fragments;
 using App.Core.ViewModel;
-using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Views;
-using Toolkit.Android;
-using App.Core.Responses;
 using App.Core;
-using App.Core.Database;
 using App.Helpers;
 using App.Core.Helpers;
 

@@ -3,18 +3,14 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
-using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Views;
 using App.Core;
 using App.Core.Helpers;
-using App.Core.Responses;
 using App.Core.ViewModel;
 using App.Fragments;
 using App.Helpers;
 using System;
-using Toolkit.Android;
-using SearchView = Android.Support.V7.Widget.SearchView;
 
 namespace App.Activities
 {

@@ -11,14 +11,9 @@ using Android.Widget;
 using App.Views;
 using App.Fragments;
 using App.Core.Debug;
-using App.Core.Geolocation;
-using App.Core.Services;
 using App.Core.ViewModel;
 using App.Core.Helpers;
 using App.Core.Notification;
-using App.Core.Notification.Messages;
-using App.Core.Async.Manager;
-using App.Core.Async.Operation;
 
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;

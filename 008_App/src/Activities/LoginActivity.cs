@@ -4,9 +4,6 @@ using Android.OS;
 using Android.Views;
 using App.Core;
 using App.Fragments;
-using Struct.Model;
-using Struct.Utils;
-using ActionBar = Android.App.ActionBar;
 
 namespace App.Activities
 {
@@ -36,7 +33,7 @@ namespace App.Activities
 		{
 			get
 			{
-				return Resource.Layout.Login;
+				return Resource.Layout.login_activity;
 			}
 		}
 	}

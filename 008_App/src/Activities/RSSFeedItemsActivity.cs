@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using Android.Views;
 using App.Core;
@@ -10,7 +9,6 @@ using App.Core.ViewModel;
 using App.Fragments;
 using App.Helpers;
 using System;
-using Toolkit.Android;
 
 namespace App.Activities
 {

@@ -48,7 +48,7 @@ namespace App.Activities
 		{
 			get
 			{
-				return Resource.Layout.Ranking;
+				return Resource.Layout.ranking_activity;
 			}
 		}
 	}

@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.Views;
 using App.Core;
 using App.Fragments;
-using Android.Support.V4.Widget;
 using App.Helpers;
 using Android.Support.V7.App;
 using Android.Content;
@@ -32,7 +31,7 @@ namespace App.Activities
             // with.
             if (bundle == null)
             {
-	            TopicsFragment fr = TopicsFragment.NewInstance(TopicsViewModel.TopicsMode.ChooseByRanking);
+	            TopicsFragment fr = TopicsFragment.NewInstance(TopicsViewModel.TopicsMode.Ranking);
                 var ft = SupportFragmentManager.BeginTransaction();
                 ft.Replace(Resource.Id.content_frame, fr);
                 ft.Commit();

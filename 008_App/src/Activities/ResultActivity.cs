@@ -11,7 +11,6 @@ using Android.Widget;
 using App.Activities;
 using App.Core;
 using App.Core.Debug;
-using App.Core.Utils;
 using App.Core.ViewModel;
 using App.Fragments;
 using App.Views;

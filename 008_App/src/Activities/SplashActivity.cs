@@ -67,7 +67,7 @@ namespace App.Activities
 		{
 			get
 			{
-				return Resource.Layout.Splash;
+				return Resource.Layout.splash_activity;
 			}
 		}
 	}

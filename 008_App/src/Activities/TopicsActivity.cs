@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using App.Fragments;
-using App.CustomView;
 using Android.Widget;
 using Android.Support.V7.Widget;
 using App.Views;
@@ -41,9 +40,9 @@ namespace App.Activities
         }
 
         private void CreateAndDisplayFragment(){
-            ActionBarTitle = TogetherStrings.Localize(stringId:"TopicsTitle");
+            ActionBarTitle = TogetherStrings.Localize("TopicsTitle");
 
-            var fragment = TopicsFragment.NewInstance(TopicsViewModel.TopicsMode.AllTopics);
+            var fragment = TopicsFragment.NewInstance(TopicsViewModel.TopicsMode.Quiz);
             var ft = SupportFragmentManager.BeginTransaction();
             ft.Replace(Resource.Id.FragmentContent, fragment);
 

@@ -51,7 +51,7 @@ namespace App.Adapters
             var resultImageView = view.FindViewById<ImageView>(Resource.Id.battle_history_icon);
             // Victory shows stars; every other result shows the moon icon.
             resultImageView.SetImageResource(
-                battleResult.PlayerBattleResult == BattleResultViewModel.BattleResult.VICTORY ?
+                battleResult.PlayerBattleResult == BattleResultViewModel.BattleResult.Won ?
                 Resource.Drawable.stars_black_light : Resource.Drawable.moon_small);
 
             var opponentName = view.FindViewById<BaseTextView>(Resource.Id.battle_history_player_name);

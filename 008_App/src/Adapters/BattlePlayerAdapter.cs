@@ -4,7 +4,6 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using App.Core.Styles;
-using App.Core.Toolbox;
 using App.Core.ViewModel;
 using App.Views;
 using Java.Util;

@@ -8,7 +8,6 @@ using App.Core.Helpers;
 using App.Core.Styles;
 using App.Core.ViewModel;
 using App.Views;
-using ComIxsavikTogether;
 using ViewMode = App.Core.ViewModel.BattleSearchViewModel.ViewMode;
 
 
@@ -219,7 +218,7 @@ namespace App.Adapters
 		#region UI
 
 		/// <summary>
-		/// Display mode counts the search rows plus one search header only. Other modes count all
+		/// Results mode counts the search rows plus one search header only. Other modes count all
 		/// three lists plus one header for each of the three named sections.
 		/// </summary>
 		public override int ItemCount
@@ -230,7 +229,7 @@ namespace App.Adapters
 
 				count += _battlePlayerSearchList.Count;
 
-				if (ViewMode != ViewMode.Display)
+				if (ViewMode != ViewMode.Results)
 				{
 					count += _battlePlayerSuggestionsRandomList.Count;
 					count += _battlePlayerSuggestionTopList.Count;
@@ -262,9 +261,9 @@ namespace App.Adapters
 			{
 				var battlePlayerVH = (BattlePlayerViewHolder)holder;
 
-				// Guards positions outside the search block in Display mode, where only search
+				// Guards positions outside the search block in Results mode, where only search
 				// rows are meant to show.
-				if (ViewMode == ViewMode.Display && GetPlayerSection(position) != Section.Search)
+				if (ViewMode == ViewMode.Results && GetPlayerSection(position) != Section.Search)
 					return;
 
 				var battlePlayerVM = GetPlayerFromIndex(position);
@@ -292,14 +291,14 @@ namespace App.Adapters
 				// Search results
 				if (position == SectionHeaderSearchIndex)
 				{
-					// Register mode hides the search header even though its slot is still counted
+					// Suggestions mode hides the search header even though its slot is still counted
 					// in ItemCount.
-					if (ViewMode == ViewMode.Register)
+					if (ViewMode == ViewMode.Suggestions)
 					{
 						sectionHeaderVH.ToggleVisibility(ViewStates.Gone);
 						return;
 					}
-					else if (ViewMode == ViewMode.Notify)
+					else if (ViewMode == ViewMode.NoResults)
 					{
 						sectionName = TogetherStrings.Localize("BattleSearchViewResultsLabel").ToUpperInvariant();
 						sectionImageResource = Resource.Drawable.bt_icon_loupe;
@@ -317,7 +316,7 @@ namespace App.Adapters
 				{
 					// Empty sections keep their header slot but collapse it, because header
 					// positions are fixed by the index formulas.
-					if (_battlePlayerSuggestionsRandomList.Count == 0 || ViewMode == ViewMode.Display)
+					if (_battlePlayerSuggestionsRandomList.Count == 0 || ViewMode == ViewMode.Results)
 					{
 						sectionHeaderVH.ToggleVisibility(ViewStates.Gone);
 						return;
@@ -329,7 +328,7 @@ namespace App.Adapters
 				// Top
 				else if (position == SectionHeaderTopIndex)
 				{
-					if (_battlePlayerSuggestionTopList.Count == 0 || ViewMode == ViewMode.Display)
+					if (_battlePlayerSuggestionTopList.Count == 0 || ViewMode == ViewMode.Results)
 					{
 						sectionHeaderVH.ToggleVisibility(ViewStates.Gone);
 						return;

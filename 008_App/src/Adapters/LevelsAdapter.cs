@@ -9,7 +9,6 @@ using App.Core.ViewModel;
 using App.Views;
 using System;
 using Android.Support.V4.Content;
-using Android.Graphics.Drawables.Shapes;
 using Android.Graphics.Drawables;
 
 namespace App.Adapters

@@ -105,7 +105,7 @@ namespace App.Adapters
 
             // The current user's row always uses the line color; other rows alternate by index
             // within their own list.
-            Color itemColor;
+            Android.Graphics.Color itemColor;
             if (rank.IsCurrentUser)
             {
                 itemColor = _styles.ColorBackgroundLine.GetValue();

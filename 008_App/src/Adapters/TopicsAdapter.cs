@@ -9,7 +9,6 @@ using System.Linq;
 using System.Collections.Generic;
 using App.Core;
 using App.Core.Styles;
-using Android.Graphics.Drawables.Shapes;
 using App.Core.ViewModel;
 using App.Core.Model;
 using App.Views;
@@ -17,7 +16,7 @@ using App.Views;
 namespace App.Adapters
 {
     /// <summary>
-    /// In OVERALL_RANKING mode, row 0 is an extra overall ranking row and topics start at row 1.
+    /// In Ranking mode, row 0 is an extra overall ranking row and topics start at row 1.
     /// </summary>
     class TopicsAdapter : BaseAdapter
     {
@@ -43,15 +42,15 @@ namespace App.Adapters
             {
                 // Must match the number of distinct values GetItemViewType can return in this
                 // mode.
-                return _mode == TopicsViewModel.TopicsMode.OVERALL_RANKING ? 2 : 1;
+                return _mode == TopicsViewModel.TopicsMode.Ranking ? 2 : 1;
             }
         }
 
         public override int GetItemViewType(int position)
         {
-            // Any mode other than TOPIC_SETS treats row 0 as the overall row, so Count must add
+            // Any mode other than Quiz treats row 0 as the overall row, so Count must add
             // that row in the same modes.
-            if (_mode != TopicsViewModel.TopicsMode.TOPIC_SETS)
+            if (_mode != TopicsViewModel.TopicsMode.Quiz)
             {
                 if (position == 0)
                 {
@@ -81,7 +80,7 @@ namespace App.Adapters
                     TopicCompletionViewModel progressive = null;
                     var realPosition = 0;
                     var isTopicNew = false;
-                    if (_mode == TopicsViewModel.TopicsMode.TOPIC_SETS)
+                    if (_mode == TopicsViewModel.TopicsMode.Quiz)
                     {
                         realPosition = position;
                         // ElementAt walks the sequence when it is not a list, so each row can cost
@@ -93,7 +92,7 @@ namespace App.Adapters
                     else
                     {
                         // Shifts by one to skip the overall row; completion data and the new flag
-                        // are shown only in TOPIC_SETS mode.
+                        // are shown only in Quiz mode.
                         realPosition = position - 1;
                         topic = _topics.ElementAt(realPosition);
                     }
@@ -127,7 +126,7 @@ namespace App.Adapters
         {
             get
             {
-                if (_mode == TopicsViewModel.TopicsMode.OVERALL_RANKING)
+                if (_mode == TopicsViewModel.TopicsMode.Ranking)
                 {
                     if (_topics == null)
                     {

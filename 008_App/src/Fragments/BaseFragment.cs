@@ -11,7 +11,6 @@ using Android.Support.V4.App;
 
 using GalaSoft.MvvmLight.Messaging;
 
-using GalaSoft.MvvmLight.Threading;
 using GalaSoft.MvvmLight.Views;
 
 using Xamarin.Facebook;
@@ -34,7 +33,6 @@ using System.ComponentModel;
 using App.Core.Debug;
 using App.Core.Model;
 using App.Core.Comm;
-using Xamarin.Facebook.Internal;
 
 namespace App.Fragments
 {
@@ -219,9 +217,9 @@ namespace App.Fragments
             // Any session cached by the SDK is cleared for these actions so the login button
             // starts a fresh login.
             if (_viewModelBase.ErrorMessage != null && 
-				(_viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.AuthenticateAndRetry 
-				    || _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.NewFacebookAccountAndRetry 
-					|| _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.AuthenticateAndHandleResult))
+				(_viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.Login 
+				    || _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.LoginWithNewAccount 
+					|| _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.Facebook))
             {
                 LoginManager.Instance.LogOut();
             }
@@ -258,7 +256,7 @@ namespace App.Fragments
         private void HandleErrorAction()
         {
 			if (_viewModelBase.ErrorMessage != null 
-                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.NewFacebookAccountAndRetry)
+                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.LoginWithNewAccount)
 			{
 				try 
 				{
@@ -271,7 +269,7 @@ namespace App.Fragments
             }
 
 			else if (_viewModelBase.ErrorMessage != null 
-                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.AuthenticateAndRetry)
+                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.Login)
 			{
 				try 
 				{
@@ -284,7 +282,7 @@ namespace App.Fragments
 			} 
 
 			else if (_viewModelBase.ErrorMessage != null 
-                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.InvalidFullNameAndRetry)
+                && _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.Profile)
 			{
 				try 
 				{
@@ -304,7 +302,7 @@ namespace App.Fragments
 			} 
 
 			else if (_viewModelBase.ErrorMessage == null 
-				|| _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.DisplayWarningAndRetry)
+				|| _viewModelBase.ErrorMessage.ActionType == StatusMessage.Type.None)
 			{
                 HideErrorMessage();
 			}

@@ -130,9 +130,9 @@ namespace App.Fragments
       this._searchText.EditorAction += this.HandleSearch;
 		}
 
-		public override void UnregisterForContextMenu(View view)
+		public override void UnRegisterUIEventListeners()
 		{
-			base.UnregisterForContextMenu (view);
+			base.UnRegisterUIEventListeners ();
 
       this._searchText.EditorAction -= this.HandleSearch;
 		}

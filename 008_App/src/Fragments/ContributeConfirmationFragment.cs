@@ -36,13 +36,13 @@ namespace App.Fragments
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
             _titleTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeConfirmationTitleTextView);
-            _titleTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeConfirmationTitle");
+            _titleTextView.Text = Core.TogetherStrings.Localize("ContributeConfirmationTitle");
 
             _descriptionTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeConfirmationDescriptionTextView);
-            _descriptionTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeConfirmationDescription");
+            _descriptionTextView.Text = Core.TogetherStrings.Localize("ContributeConfirmationDescription");
 
             _confirmButton = (Button)view.FindViewById(Resource.Id.ContributeConfirmationConfirmButton);
-            _confirmButton.Text = Core.TogetherStrings.Localize(stringId: "ContributeConfirmationButtonTitle");
+            _confirmButton.Text = Core.TogetherStrings.Localize("ContributeConfirmationButtonTitle");
 
             InitBaseStyles();
 

@@ -92,36 +92,36 @@ namespace App.Fragments
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
             _headerTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeHeaderTextView);
-            _headerTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeHeaderText");
+            _headerTextView.Text = Core.TogetherStrings.Localize("ContributeHeaderText");
 
             _questionLabelTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeQuestionLabelTextView);
-            _questionLabelTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeQuestionLabel");
+            _questionLabelTextView.Text = Core.TogetherStrings.Localize("ContributeQuestionLabel");
             _questionField = (BaseEditText)view.FindViewById(Resource.Id.ContributeQuestionEditText);
-            _questionField.Hint = Core.TogetherStrings.Localize(stringId: "ContributeQuestionPlaceholder");
+            _questionField.Hint = Core.TogetherStrings.Localize("ContributeQuestionPlaceholder");
 
             _imagePicker = (LinearLayout)view.FindViewById(Resource.Id.ContributeImageLayout);
             _imagePickerImageView = (ImageView)view.FindViewById(Resource.Id.ContributeImageImageView);
             _imagePickerTitleTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeImageTitleTextView);
-            _imagePickerTitleTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeImageTitle");
+            _imagePickerTitleTextView.Text = Core.TogetherStrings.Localize("ContributeImageTitle");
             _imagePickerDescriptionTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeImageDescriptionTextView);
-            _imagePickerDescriptionTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeImageDescription");
+            _imagePickerDescriptionTextView.Text = Core.TogetherStrings.Localize("ContributeImageDescription");
 
             _divider = view.FindViewById(Resource.Id.ContributeDivider);
 
             _showUsernameField = (LinearLayout)view.FindViewById(Resource.Id.ContributeShowUsernameLayout);
             _showUsernameSwitch = (Android.Support.V7.Widget.SwitchCompat)view.FindViewById(Resource.Id.ContributeShowUsernameSwitch);
             _showUsernameTitleTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeShowUsernameTitleTextView);
-            _showUsernameTitleTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeShowUsernameTitle");
+            _showUsernameTitleTextView.Text = Core.TogetherStrings.Localize("ContributeShowUsernameTitle");
             _showUsernameDescriptionTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeShowUsernameDescriptionTextView);
-            _showUsernameDescriptionTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeShowUsernameDescription");
+            _showUsernameDescriptionTextView.Text = Core.TogetherStrings.Localize("ContributeShowUsernameDescription");
 
             _emailAdressLabelTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeEmailAddressLabelTextView);
-            _emailAdressLabelTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeEmailAddressTitle");
+            _emailAdressLabelTextView.Text = Core.TogetherStrings.Localize("ContributeEmailAddressTitle");
             _emailAdressField = (BaseEditText)view.FindViewById(Resource.Id.ContributeEmailAddressEditText);
-            _emailAdressField.Hint = Core.TogetherStrings.Localize(stringId: "ContributeEmailAddressPlaceholder");
+            _emailAdressField.Hint = Core.TogetherStrings.Localize("ContributeEmailAddressPlaceholder");
 
             _submitButton = (Button)view.FindViewById(Resource.Id.ContributeSubmitButton);
-            _submitButton.Text = Core.TogetherStrings.Localize(stringId: "ContributeSubmitButtonTitle");
+            _submitButton.Text = Core.TogetherStrings.Localize("ContributeSubmitButtonTitle");
 
             _spinner = view.FindViewById<ProgressBar>(Resource.Id.Progress);
 
@@ -254,12 +254,12 @@ namespace App.Fragments
             }
 
             ContributeViewModel.ImageFilePath = Core.Helpers.FileHelper.Instance.Save(
-                filename: "contribute.png",
-                data: bitmapData);
+                fileName: "contribute.png",
+                bytes: bitmapData);
             
             // Only the icon and title change; the picked image itself is not previewed.
             _imagePickerImageView.SetImageResource(Resource.Drawable.icon_selected);
-            _imagePickerTitleTextView.Text = Core.TogetherStrings.Localize(stringId: "ContributeImageTitleFileChoosen");
+            _imagePickerTitleTextView.Text = Core.TogetherStrings.Localize("ContributeImageTitleFileChoosen");
         }
 
         protected override void HandleViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -94,7 +94,7 @@ namespace App.Fragments
             var toggleFavoriteIconDrawable = ContextCompat.GetDrawable(Activity, Resource.Drawable.icon_star);
 
             // Button parameters
-            var buttonDrawablePosition = FavoriteFurtherInfoViewModel.ShowLinkButton ? FurtherInfoButton.FurtherInfoButtonDrawablePosition.TOP : FurtherInfoButton.FurtherInfoButtonDrawablePosition.LEFT;
+            var buttonDrawablePosition = FavoriteFurtherInfoViewModel.ShowLinkButton ? FurtherInfoButton.FurtherInfoButtonDrawablePosition.Top : FurtherInfoButton.FurtherInfoButtonDrawablePosition.Start;
             // Width 0 with weight 1 splits the row evenly among the buttons, each with a 10-unit
             // margin on both sides.
             var furtherInfoButtonsViewParams = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1.0f);

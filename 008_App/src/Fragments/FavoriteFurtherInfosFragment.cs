@@ -13,7 +13,6 @@ using Ixsavik;
 using Ixsavik.Language;
 using Ixsavik.Toolkit;
 
-using Toolkit.Android.Controls.Widgets;
 
 using App.Adapters;
 using App.Core;

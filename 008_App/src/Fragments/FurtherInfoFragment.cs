@@ -9,7 +9,6 @@ using Android.Widget;
 using Ixsavik.Toolkit;
 using Ixsavik.Language;
 
-using Toolkit.Android.Controls;
 
 using App.Views;
 using App.Core.ViewModel;

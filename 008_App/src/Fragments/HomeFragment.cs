@@ -1,5 +1,4 @@
 using System;
-using ComIxsavikTogether;
 using App.Activities;
 using App.Core;
 using App.Core.Comm;
@@ -18,7 +17,6 @@ using Android.Text.Style;
 using Android.Views;
 using Android.Widget;
 using App.Views;
-using Com.Ixsavik.Language;
 
 namespace App.Fragments
 {
@@ -285,20 +283,20 @@ namespace App.Fragments
 				case CURRENT_PAGE_FIRST_TAB_KEY:
 
 					_firstTabButton.SetBackgroundResource(Resource.Drawable.background_button_left_selected);
-					_firstTabButton.SetTextColor(Color.White);
+					_firstTabButton.SetTextColor(Android.Graphics.Color.White);
 
 					_secondTabButton.SetBackgroundColor(Resources.GetColor(Resource.Color.common_app_bg_light_gradient));
-					_secondTabButton.SetTextColor(Color.DarkGray);
+					_secondTabButton.SetTextColor(Android.Graphics.Color.DarkGray);
 					break;
 
 				// Second tab
 				case CURRENT_PAGE_SECOND_TAB_KEY:
 
 					_firstTabButton.SetBackgroundColor(Resources.GetColor(Resource.Color.common_app_bg_light_gradient));
-					_firstTabButton.SetTextColor(Color.DarkGray);
+					_firstTabButton.SetTextColor(Android.Graphics.Color.DarkGray);
 
 					_secondTabButton.SetBackgroundResource(Resource.Drawable.background_button_right_selected);
-					_secondTabButton.SetTextColor(Color.White);
+					_secondTabButton.SetTextColor(Android.Graphics.Color.White);
 					break;
 			}
 		}

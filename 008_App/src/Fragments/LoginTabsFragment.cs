@@ -13,10 +13,8 @@ using App.Core.ViewModel;
 using App.Core.Debug;
 using App.Views;
 using Android.Support.V4.App;
-using Android.Support.V4.View;
 using Android.Graphics;
 
-using Toast = Android.Widget.Toast;
 using FragmentTransaction = Android.Support.V4.App.FragmentTransaction;
 using Log = App.Core.Debug.Log;
 using GalaSoft.MvvmLight.Views;
@@ -24,7 +22,6 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Helpers;
 using System.Linq.Expressions;
-using App.Core.ViewModel.Settings;
 using Android.Content.Res;
 using Ixsavik.Threading;
 

@@ -4,7 +4,6 @@ using App.Core;
 using App.Core.Debug;
 using App.Core.Styles;
 using App.Core.ViewModel;
-using App.Utils;
 using App.Views;
 using Android.OS;
 using Android.Support.V4.Content;

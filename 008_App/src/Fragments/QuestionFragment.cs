@@ -182,7 +182,7 @@ namespace App.Fragments
             
             // Range questions replace the option grid with a slider, so the Options list is
             // ignored for them.
-            if (QuestionViewModel.Model.QuestionTypeHelper == QuestionTypeEnum.Range)
+            if (QuestionViewModel.Model.QuestionTypeHelper == QuestionTypeEnum.RANGE)
             {
                 DrawRangeAnswer ();
                 return;

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Support.V4.Graphics.Drawable;
 using Android.Graphics.Drawables;
 using Android.Support.V4.App;
 using Android.Support.V7.Widget;
@@ -18,8 +17,6 @@ using App.Core;
 using App.Core.Comm;
 using App.Core.ViewModel;
 
-using Toolkit.Android.Controls.Widgets;
-using Toolkit.Android.Controls;
 
 using App.Adapters;
 using App.Core.Styles;

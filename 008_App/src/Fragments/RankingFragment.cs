@@ -10,7 +10,6 @@ using App.Core.Styles;
 using App.Core.ViewModel;
 using GalaSoft.MvvmLight.Command;
 using Ixsavik.Threading;
-using Ixsavik.Toolkit;
 using App.Activities;
 using App.Views;
 

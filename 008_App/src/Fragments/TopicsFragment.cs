@@ -93,8 +93,8 @@ namespace App.Fragments
         {
             base.OnResume();
 
-            // The screen name depends on the mode: Game is sent as Quiz, anything else as Ranking.
-            string screenName = (TopicsViewModel.Mode == TopicsViewModel.TopicsMode.Game) ? "Quiz" : "Ranking";
+            // The screen name depends on the mode: Quiz is sent as Quiz, anything else as Ranking.
+            string screenName = (TopicsViewModel.Mode == TopicsViewModel.TopicsMode.Quiz) ? "Quiz" : "Ranking";
             AnalyticsHelper.Instance.SendView(screenName);
 
             // Reloads on every resume, so the list is refreshed after returning from a topic.

@@ -1,6 +1,5 @@
 using System;
 using Java.Lang;
-using Toolkit.Core;
 using Android.Support.V4.App;
 using Android.Content;
 

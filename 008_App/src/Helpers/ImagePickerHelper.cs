@@ -40,11 +40,11 @@ namespace App.Helpers
             if (sourceType == SourceType.CameraOrGallery && IsCameraAvailable(context))
             {
                 Android.Support.V7.App.AlertDialog.Builder alert = new Android.Support.V7.App.AlertDialog.Builder(context);
-                alert.SetTitle(TogetherStrings.Localize(stringId: "ImagePickerAlertTitle"));
+                alert.SetTitle(TogetherStrings.Localize("ImagePickerAlertTitle"));
 
                 string[] dialogOptions = new string[]{
-                    TogetherStrings.Localize(stringId: "ImagePickerAlertCamera"),
-                    TogetherStrings.Localize(stringId: "ImagePickerAlertGallery")
+                    TogetherStrings.Localize("ImagePickerAlertCamera"),
+                    TogetherStrings.Localize("ImagePickerAlertGallery")
                 };
 
                 alert.SetItems(dialogOptions, (sender, e) =>

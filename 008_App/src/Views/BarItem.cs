@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Util;
 using Android.Widget;
 using App.Core.Styles;
-using App.Core.AndroidInterface;
 using App.Core.ViewModel;
 using Android.Support.V4.Content;
 using Android.Views;

@@ -6,7 +6,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Android.Views.Animations;
 
 using GalaSoft.MvvmLight.Helpers;
 
@@ -231,10 +230,10 @@ namespace App.Views
 			// player section
 
 			var drawableId = 0;
-			// Every result other than Loser or Winner, including Waiting, gets the tie image.
-			if (_battleResultViewModel.PlayerBattleResult == BattleResultViewModel.BattleResult.Loser) {
+			// Every result other than Lost or Won, including Waiting, gets the tie image.
+			if (_battleResultViewModel.PlayerBattleResult == BattleResultViewModel.BattleResult.Lost) {
 				drawableId = _baseStyles.IsDarkText() ? Resource.Drawable.result_battle_lose_dark : Resource.Drawable.result_battle_lose;
-			} else if (_battleResultViewModel.PlayerBattleResult == BattleResultViewModel.BattleResult.Winner) {
+			} else if (_battleResultViewModel.PlayerBattleResult == BattleResultViewModel.BattleResult.Won) {
 				drawableId = _baseStyles.IsDarkText() ? Resource.Drawable.result_battle_win_dark : Resource.Drawable.result_battle_win;
 			} else {
 				drawableId = _baseStyles.IsDarkText() ? Resource.Drawable.result_battle_tie_dark : Resource.Drawable.result_battle_tie;

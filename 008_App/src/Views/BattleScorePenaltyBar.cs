@@ -92,7 +92,7 @@ namespace App.Views
 
 		public void UpdatePenaltyBarColors(int correctAnswerNumber, BaseStyles styles)
 		{
-			Color redColor = styles.Expose2.GetValue();
+			Android.Graphics.Color redColor = styles.Expose2.GetValue();
 			_penaltyBar.SetBackgroundColor(redColor);
 
 			// Assumes the border background is a GradientDrawable; the stroke width matches the

@@ -4,8 +4,6 @@ using Android.Support.V4.Content;
 using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Util;
-using App.Core.AndroidInterface;
-using App.Core.Extension;
 using App.Core.Styles;
 
 namespace App.Views

@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Content.Res;
 using Android.OS;
 using Android.Support.V4.Content;
-using Android.Support.V4.View;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -15,7 +14,6 @@ using App.Core.ViewModel;
 using GalaSoft.MvvmLight.Ioc;
 using HockeyApp;
 using Java.Lang;
-using Java.Security;
 using Object = Java.Lang.Object;
 
 // ReSharper disable All

@@ -1,6 +1,5 @@
 namespace App.Views
 {
-	using Core.MultipleChoice.ViewModel;
 	using Core.Styles;
 
 	using Android.Content;
@@ -9,7 +8,6 @@ namespace App.Views
 	using Android.Views;
 
 	using System;
-	using Core.Models;
 
 	public abstract class ScoreToolbar : LinearLayout
 	{

@@ -3,7 +3,6 @@ using System;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
-using Android.Views.Animations;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;

@@ -46,9 +46,14 @@ namespace Android.Runtime
 		// Intents started that no activity of the app handles (view a link, share, pick an image, ...).
 		public static List<Intent> Intents { get; } = new List<Intent> ();
 
-		// Creates the app's [Application] class, calls OnCreate, starts its MainLauncher activity and pumps the main queue.
+		// As a fresh process: forgets the last run's screens, creates the app's [Application] class, calls OnCreate,
+		// starts its MainLauncher activity and pumps the main queue.
 		public static Application Start (Assembly app)
 		{
+			_activities.Clear ();
+			Dialogs.Clear ();
+			Toasts.Clear ();
+			Intents.Clear ();
 			Application created = null;
 			Looper.MainLooper.Enqueue (() => {
 				var type = app.GetTypes ().First (t => t.GetCustomAttribute<ApplicationAttribute> () != null);
@@ -77,7 +82,7 @@ namespace Android.Runtime
 		// The name of a resource id: the field name in the app's Resource class, or "android:name" for the platform's.
 		public static string ResourceName (int id)
 		{
-			var name = Names (ResourceClass).FirstOrDefault (p => p.Value == id).Key;
+			var name = Names (ResourceClass).OrderBy (p => !p.Key.StartsWith ("Id/")).FirstOrDefault (p => p.Value == id).Key;
 			if (name != null)
 				return name.Substring (name.IndexOf ('/') + 1);
 			name = Names (typeof (Android.Resource)).FirstOrDefault (p => p.Value == id).Key;
@@ -116,10 +121,13 @@ namespace Android.Runtime
 			{ "anim", "Animation" }, { "dimen", "Dimension" }, { "attr", "Attribute" }
 		};
 
-		internal static int ResourceId (string kind, string name)
+		// The id of a resource from its Android kind and name: ("id", "login") in the app's Resource class, ("id", "android:home") in the platform's; 0 if none.
+		public static int ResourceId (string kind, string name)
 		{
 			if (!_kinds.TryGetValue (kind, out var k))
 				k = char.ToUpperInvariant (kind [0]) + kind.Substring (1);
+			if (name.StartsWith ("android:"))
+				return Names (typeof (Android.Resource)).FirstOrDefault (p => p.Key.Equals (k + "/" + name.Substring (8), StringComparison.OrdinalIgnoreCase)).Value;
 			return Names (ResourceClass).TryGetValue (k + "/" + name, out var id) ? id : 0;
 		}
 

@@ -113,10 +113,7 @@ namespace Android.Views
 
 		static int Reference (string kind, string value)
 		{
-			var name = value.Substring (value.IndexOf ('/') + 1);
-			if (value.Contains ("android:"))
-				return (int)(typeof (Android.Resource.Id).GetFields ().FirstOrDefault (f => f.Name.Equals (name, StringComparison.OrdinalIgnoreCase))?.GetValue (null) ?? 0);
-			return Platform.ResourceId (kind, name);
+			return Platform.ResourceId (kind, (value.Contains ("android:") ? "android:" : "") + value.Substring (value.IndexOf ('/') + 1));
 		}
 
 		void AddChildren (XElement e, ViewGroup group)
@@ -144,7 +141,10 @@ namespace Android.Views
 		static Type ViewType (string name)
 		{
 			return _types.GetOrAdd (name, n => {
-				var all = AppDomain.CurrentDomain.GetAssemblies ().SelectMany (a => { try { return a.GetTypes (); } catch (ReflectionTypeLoadException x) { return x.Types.Where (t => t != null); } });
+				var app = Platform.ResourceClass?.Assembly;
+				var assemblies = app == null ? new Assembly [0] : app.GetReferencedAssemblies ().Select (Assembly.Load).Append (app);
+				var all = assemblies.Concat (AppDomain.CurrentDomain.GetAssemblies ()).Distinct ()
+					.SelectMany (a => { try { return a.GetTypes (); } catch (ReflectionTypeLoadException x) { return x.Types.Where (t => t != null); } });
 				var type = n.Contains ('.')
 					? all.FirstOrDefault (t => string.Equals (t.FullName, n, StringComparison.OrdinalIgnoreCase) && typeof (View).IsAssignableFrom (t))
 					: _packages.Select (p => typeof (View).Assembly.GetType (p + n)).FirstOrDefault (t => t != null);
