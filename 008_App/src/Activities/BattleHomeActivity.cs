@@ -40,15 +40,17 @@ namespace App.Activities
 
 		private void CreateAndDisplayFragment(Intent intent)
 		{
+			// A view model from the navigation service carries the same values as the extras.
+			var parameter = GlobalNavigation.GetParameter<BattleHomeViewModel>(intent);
 			// Defaults to false when the extra is absent.
-			var shouldScrollDummyValue = intent.GetBooleanExtra("ShouldScrollToChallengesList", false);
+			var shouldScrollDummyValue = parameter?.ScrollToChallenges ?? intent.GetBooleanExtra("ShouldScrollToChallengesList", false);
 
 			// The current static value is the fallback, so an intent without the extra keeps the
 			// previous mode.
-			_isChallengeMode = intent.GetBooleanExtra("BattleHomeIsChallenge", _isChallengeMode);
+			_isChallengeMode = parameter?.IsChallengeView ?? intent.GetBooleanExtra("BattleHomeIsChallenge", _isChallengeMode);
 			ActionBarTitle = _isChallengeMode ? TogetherStrings.Localize("BattleChallengeTitle") : TogetherStrings.Localize("BattleModeTitle");
 
-			var battleHomeFragment = BattleHomeFragment.NewInstance(shouldScrollDummyValue, _isChallengeMode);
+			var battleHomeFragment = BattleHomeFragment.NewInstance(shouldScrollDummyValue, _isChallengeMode, parameter?.JumpToResult ?? 0);
 			var fragmentTransaction = SupportFragmentManager.BeginTransaction();
 			fragmentTransaction.Replace(Resource.Id.content_frame, battleHomeFragment);
 			fragmentTransaction.Commit();

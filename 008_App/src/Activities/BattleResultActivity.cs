@@ -65,9 +65,9 @@ namespace App.Activities
 		{
 			base.OnNewIntent(intent);
 
-			if (Intent.HasExtra("BattleResultId"))
+			if (intent.HasExtra("BattleResultId"))
 			{
-				BattleResultViewModel resultViewModel = new BattleResultViewModel(Intent.GetIntExtra("BattleResultId", 0));
+				BattleResultViewModel resultViewModel = new BattleResultViewModel(intent.GetIntExtra("BattleResultId", 0));
 				CreateAndDisplayFragment(resultViewModel);
 			}
 		}

@@ -44,7 +44,7 @@ namespace App.Activities
                 // membership changed meanwhile.
                 if (bundle == null)
                 {
-                    var loginTabsFragment = LoginTabsFragment.NewInstance(false);
+                    var loginTabsFragment = LoginTabsFragment.NewInstance(true);
 
                     var ft = SupportFragmentManager.BeginTransaction();
                     ft.Replace(Resource.Id.content_frame, loginTabsFragment);

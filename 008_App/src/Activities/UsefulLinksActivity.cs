@@ -12,7 +12,7 @@ using Android.Content;
 namespace App.Activities
 {
     [Activity(Label = "UsefulLinks", ParentActivity = typeof(HomeActivity), ScreenOrientation = ScreenOrientation.Portrait, LaunchMode = Android.Content.PM.LaunchMode.SingleTop)]
-    [MetaData("android.support.PARENT_ACTIVITY", Value = "ch.selrora.android.App.Activities.UsefulLinksActivity")]
+    [MetaData("android.support.PARENT_ACTIVITY", Value = "ch.selrora.android.App.Activities.HomeActivity")]
     public class UsefulLinksActivity : BaseActivity
     {
         /// <summary>

@@ -156,6 +156,7 @@ namespace App.Fragments
         void HandleStatsAnimationDone(object sender, EventArgs e)
 		{
 			_battleStatFragment.AnimationDone -= HandleStatsAnimationDone;
+			_isCountdownAnimationDone = true;
 
             if (!_paused)
             {

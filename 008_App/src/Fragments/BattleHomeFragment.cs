@@ -21,6 +21,7 @@ namespace App.Fragments
 	{
 		const string ScrollToChallengesKey = "ScrollToChallenges";
 		const string IsChallengeViewKey = "IsChallengeView";
+		const string JumpToResultKey = "JumpToResult";
 
 		#region UI references
 
@@ -59,7 +60,7 @@ namespace App.Fragments
 		/// Both flags travel in the Arguments bundle, so they survive the fragment being recreated
 		/// by the system.
 		/// </summary>
-		public static BattleHomeFragment NewInstance(bool scrollToChallenges, bool isChallengeView)
+		public static BattleHomeFragment NewInstance(bool scrollToChallenges, bool isChallengeView, int jumpToResult = 0)
 		{
 			var fragment = new BattleHomeFragment()
 			{
@@ -67,6 +68,7 @@ namespace App.Fragments
 			};
 			fragment.Arguments.PutBoolean(ScrollToChallengesKey, scrollToChallenges);
 			fragment.Arguments.PutBoolean(IsChallengeViewKey, isChallengeView);
+			fragment.Arguments.PutInt(JumpToResultKey, jumpToResult);
 			return fragment;
 		}
 
@@ -80,6 +82,7 @@ namespace App.Fragments
 			{
 				ScrollToChallenges = scroll,
 				IsChallengeView  = isChallengeView, 
+				JumpToResult = Arguments.GetInt(JumpToResultKey),
 			};
 			_baseStyles = BattleHomeViewModel.Styles; 
 			base.OnCreate(savedInstanceState); 

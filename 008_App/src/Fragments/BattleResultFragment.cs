@@ -205,7 +205,9 @@ namespace App.Fragments
             // PlayerCanChallenge flag.
             if (BattleResultViewModel.PlayerCanExecuteAction)
             {
-                _challengeButton.Visibility = BattleResultViewModel.Opponent.PlayerCanChallenge ? ViewStates.Visible : ViewStates.Gone;
+                // An open battle with the opponent is played from the same button.
+                _challengeButton.Visibility = ViewStates.Visible;
+                _challengeButton.Text = TogetherStrings.Localize(BattleResultViewModel.Opponent.PlayerCanChallenge ? "BattleButtonChallenge" : "BattleButtonPlay");
             }
             else
             {
@@ -233,6 +235,12 @@ namespace App.Fragments
 
         void HandleChallengeButtonClick(object sender, EventArgs e)
         {
+            if (BattleResultViewModel.Opponent.PlayerCanPlay)
+            {
+                BattleResultViewModel.NavigateToBattleId = BattleResultViewModel.Opponent.BattleId;
+                HandlePlayButtonClick(sender, e);
+                return;
+            }
             BattleResultViewModel.NavigateToNewChallengeUser = BattleResultViewModel.Opponent.Username;
             BattleResultViewModel.NavigateToBattleNewChallengeFromResultCommand.Execute(null);
         }

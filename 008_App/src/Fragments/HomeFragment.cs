@@ -390,7 +390,7 @@ namespace App.Fragments
 
 		void _changeLanguageButton_Click(object sender, EventArgs e)
 		{
-			this.Activity.StartActivity(typeof(SelectLanguageActivity));
+			HomeViewModel.NavigateToChangeLanguageCommand.Execute(null);
 		}
 
 		#endregion

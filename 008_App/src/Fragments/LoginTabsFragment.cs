@@ -399,6 +399,7 @@ namespace App.Fragments
 
 			((LoginBaseViewModel)_loginFragment.LoginViewModel).FacebookLoggedIn += _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved += _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
+			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated += _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
 
 		public override void OnPause()
@@ -407,6 +408,7 @@ namespace App.Fragments
 
 			((LoginBaseViewModel)_loginFragment.LoginViewModel).FacebookLoggedIn -= _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved -= _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
+			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated -= _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
 
         private void _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated(object sender, EventArgs e)

@@ -7,8 +7,8 @@ using Ixsavik.DataValidation;
 namespace App.Views
 {
 	/// <summary>
-	/// Text field that shows the violations of its validator as the field's error while the
-	/// validator reports the input invalid.
+	/// Text field that starts with the input of the validator it is given, and shows its violations
+	/// as the field's error while the validator reports the input invalid.
 	/// </summary>
 	public class BaseEditText : EditText
 	{
@@ -33,6 +33,8 @@ namespace App.Views
 			{
 				if (_validator != null)
 					_validator.PropertyChanged -= HandleValidatorChanged;
+				if (value != null && value != _validator)
+					Text = value.Input;
 				_validator = value;
 				if (_validator != null)
 					_validator.PropertyChanged += HandleValidatorChanged;

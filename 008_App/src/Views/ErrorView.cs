@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using App.Core;
 using App.Core.Model;
 using Xamarin.Facebook.Login.Widget;
 
@@ -9,7 +10,8 @@ namespace App.Views
 {
 	/// <summary>
 	/// Overlay that shows a StatusMessage: title, text and the buttons the message asks for, each
-	/// labelled by it. Hidden until a screen shows it.
+	/// labelled by it (Continue and Cancel have their usual label when it gives none). Hidden until
+	/// a screen shows it.
 	/// </summary>
 	public class ErrorView : RelativeLayout
 	{
@@ -73,8 +75,8 @@ namespace App.Views
 				Text.Text = value.Text;
 				Show(ActionButton, value.ShowAction, value.ActionLabel);
 				Show(LoginButton, value.ShowFacebook, value.FacebookLabel);
-				Show(ContinueButton, value.ShowContinue, value.ContinueLabel);
-				Show(CancelButton, value.ShowCancel, value.CancelLabel);
+				Show(ContinueButton, value.ShowContinue, value.ContinueLabel ?? TogetherStrings.Localize("RegistrationButtonContinue").ToUpper());
+				Show(CancelButton, value.ShowCancel, value.CancelLabel ?? TogetherStrings.Localize("BattleButtonCancel").ToUpper());
 			}
 		}
 

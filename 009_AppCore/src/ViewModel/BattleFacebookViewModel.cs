@@ -78,7 +78,7 @@ namespace App.Core.ViewModel
 
 				var battleListModel = new List<BattlePlayerViewModel> ();
 				foreach (var player in facebookFriends) {
-					battleListModel.Add (new BattlePlayerViewModel (player, true));
+					battleListModel.Add (Listed (new BattlePlayerViewModel (player, true)));
 				}
 
 				BattlePlayerViewModelList = battleListModel;

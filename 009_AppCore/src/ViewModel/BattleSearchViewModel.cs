@@ -102,6 +102,8 @@ namespace App.Core.ViewModel
 
 				var uimodel = await Comm.Api.Instance.GetPlayersSuggestions();
 				Suggestions = new PlayersSuggestionsViewModel (uimodel);
+				Suggestions.Random.ForEach (row => Listed (row));
+				Suggestions.Top.ForEach (row => Listed (row));
 
 				IsReady = true;
 			} catch (Exception ex) {
@@ -215,7 +217,7 @@ namespace App.Core.ViewModel
 			var current = BattlePlayers;
 
 			foreach (var item in result) {
-				current.Add (new BattlePlayerViewModel(item));
+				current.Add (Listed (new BattlePlayerViewModel(item)));
 			}
 
 			return current;

@@ -24,6 +24,22 @@ namespace App.Core.ViewModel
             Styles = App.Core.Styles.BaseStyles.CurrentBattleSchema ?? App.Core.Styles.BaseStyles.GetHomeSchema();
         }
 
+        /// <summary>
+        /// A listed player's own commands show their errors, and retry, on the screen that lists it.
+        /// </summary>
+        protected BattlePlayerViewModel Listed(BattlePlayerViewModel row)
+        {
+            row.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "ErrorMessage" && row.ErrorMessage != null)
+                {
+                    RetryCommand = row.RetryCommand;
+                    ErrorMessage = row.ErrorMessage;
+                }
+            };
+            return row;
+        }
+
         // Battle/Global Cross
         // ===================
 

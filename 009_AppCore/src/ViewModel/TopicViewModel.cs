@@ -16,6 +16,7 @@ namespace App.Core.ViewModel
 	public class TopicViewModel : ViewModelBase
 	{
 		int _higherLevel;
+		Topic _model;
 		List<QuizViewModel> _levels;
 		int _currentLevelIndex;
 		RelayCommand<QuizViewModel> _selectLevelCommand;
@@ -24,7 +25,18 @@ namespace App.Core.ViewModel
 		/// Gets or sets the topic.
 		/// </summary>
 		/// <value>The topic.</value>
-		public Topic Model { get; set; }
+		public Topic Model
+		{
+			get { return _model; }
+			set
+			{
+				if (_model != value)
+				{
+					_model = value;
+					RaisePropertyChanged();
+				}
+			}
+		}
 
 		/// <summary>
 		/// Gets the completion view model.
@@ -39,7 +51,6 @@ namespace App.Core.ViewModel
 		public TopicViewModel(Topic topic)
 		{
 			Model = topic;
-			RaisePropertyChanged(() => Model);
 			InitLevels(Model);
 			CompletionViewModel = new TopicCompletionViewModel(this);
 		}

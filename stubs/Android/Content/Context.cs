@@ -1,5 +1,6 @@
 // Stand-in for Android.Content.Context: the app's context; its data folder is the user's home folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Android.App;
 using Android.Content.PM;
@@ -27,9 +28,14 @@ namespace Android.Content
 			get { return Environment.GetFolderPath (Environment.SpecialFolder.UserProfile); }
 		}
 
+		static readonly Dictionary<string, ISharedPreferences> _preferences = new Dictionary<string, ISharedPreferences> ();
+
+		// One instance per file, as on Android, so that no instance overwrites what another wrote.
 		public ISharedPreferences GetSharedPreferences (string name, FileCreationMode mode)
 		{
-			return new SharedPreferences (Path.Combine (DataFolder, "shared_prefs", name + ".xml"));
+			var path = Path.Combine (DataFolder, "shared_prefs", name + ".xml");
+			lock (_preferences)
+				return _preferences.TryGetValue (path, out var p) ? p : _preferences [path] = new SharedPreferences (path);
 		}
 
 		public virtual Context ApplicationContext { get { return Application.Context; } }

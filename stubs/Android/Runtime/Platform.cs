@@ -54,6 +54,7 @@ namespace Android.Runtime
 			Dialogs.Clear ();
 			Toasts.Clear ();
 			Intents.Clear ();
+			_waiting.Clear ();
 			Application created = null;
 			Looper.MainLooper.Enqueue (() => {
 				var type = app.GetTypes ().First (t => t.GetCustomAttribute<ApplicationAttribute> () != null);
@@ -157,10 +158,15 @@ namespace Android.Runtime
 		internal static string PackageName { get { return (string)Manifest?.Attribute ("package") ?? AppAssembly?.GetName ().Name; } }
 		internal static Version AppVersion { get { return AppAssembly?.GetName ().Version ?? new Version (1, 0, 0); } }
 
-		internal static void StartActivity (Context from, Intent intent, Java.Lang.Object caller)
+		// Fragments waiting for the answer to an outside intent they started for a result, with its request code.
+		static readonly Dictionary<Intent, (Android.Support.V4.App.Fragment Caller, int Code)> _waiting = new Dictionary<Intent, (Android.Support.V4.App.Fragment, int)> ();
+
+		internal static void StartActivity (Context from, Intent intent, Java.Lang.Object caller, int requestCode = -1)
 		{
 			if (intent.ActivityType == null) {
 				Intents.Add (intent);
+				if (requestCode >= 0 && caller is Android.Support.V4.App.Fragment f)
+					_waiting [intent] = (f, requestCode);
 				return;
 			}
 			Looper.MainLooper.Enqueue (() => Launch (intent));
@@ -195,6 +201,13 @@ namespace Android.Runtime
 			if (activity.IsFinishing)
 				return;
 			below?.Perform (Activity.Created);
+		}
+
+		// The outside app's answer (a picked image, ...) to an intent started for a result: the caller's OnActivityResult.
+		public static void Answer (Intent request, int resultCode, Intent data)
+		{
+			if (_waiting.Remove (request, out var w))
+				Looper.MainLooper.Enqueue (() => w.Caller.OnActivityResult (w.Code, resultCode, data));
 		}
 
 		internal static void Finish (Activity activity)

@@ -58,7 +58,7 @@ namespace Android.Support.V4.App
 		public virtual void UnregisterForContextMenu (View view) { }
 
 		public void StartActivity (Intent intent) { Platform.StartActivity (Activity, intent, this); }
-		public void StartActivityForResult (Intent intent, int requestCode) { Platform.StartActivity (Activity, intent, this); }
+		public void StartActivityForResult (Intent intent, int requestCode) { Platform.StartActivity (Activity, intent, this, requestCode); }
 
 		internal virtual void AttachView (ViewGroup container)
 		{
