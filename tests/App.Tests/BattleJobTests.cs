@@ -138,15 +138,7 @@ namespace App.Tests
 		// A phone of the user's own talking to the server, as another player's would.
 		static async Task<HttpClient> As (string username)
 		{
-			var user = Server.Store.Users.Single (u => u.Username == username);
-			var http = new HttpClient { BaseAddress = new Uri ("http://localhost:8000/") };
-			var r = await http.PostAsync ("o/token/", new FormUrlEncodedContent (new Dictionary<string, string> {
-				["grant_type"] = "password", ["username"] = user.Username, ["password"] = user.Password,
-				["client_id"] = Server.Store.ClientId, ["client_secret"] = Server.Store.ClientSecret
-			}));
-			var token = (await r.Content.ReadFromJsonAsync<JsonElement> ()).GetProperty ("access_token").GetString ();
-			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue ("Bearer", token);
-			return http;
+			return await HostSession.SignedIn (Server.Store.Users.Single (u => u.Username == username));
 		}
 
 		static async Task<JsonElement> Get (string username, string path)

@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Reflection;
+using System.Text.Json;
+using System.Threading.Tasks;
 using Android.OS;
 using Android.Runtime;
 using App.Core;
@@ -33,6 +39,19 @@ namespace App.Tests
 		readonly object [] _saved = Singletons.Select (f => f.GetValue (null)).ToArray ();
 
 		public Host.Host Host { get; private set; }
+
+		// A client of the server signed in as the user, as another phone would be.
+		public static async Task<HttpClient> SignedIn (Server.User user)
+		{
+			var http = new HttpClient { BaseAddress = new Uri ("http://localhost:8000/") };
+			var r = await http.PostAsync ("o/token/", new FormUrlEncodedContent (new Dictionary<string, string> {
+				["grant_type"] = "password", ["username"] = user.Username, ["password"] = user.Password,
+				["client_id"] = Server.Store.ClientId, ["client_secret"] = Server.Store.ClientSecret
+			}));
+			var token = (await r.Content.ReadFromJsonAsync<JsonElement> ()).GetProperty ("access_token").GetString ();
+			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue ("Bearer", token);
+			return http;
+		}
 
 		public HostSession (string deviceCulture = "en-US")
 		{
