@@ -75,6 +75,7 @@ namespace App
 			SQLiteManager.SyncConnection.CreateTable<Answer>();
 			SQLiteManager.SyncConnection.CreateTable<AnsweredOpinion>();
 			SQLiteManager.SyncConnection.CreateTable<Fight>();
+			SQLiteManager.SyncConnection.CreateTable<FightAnswer>();
 
 			var nav = new NavigationService();
 

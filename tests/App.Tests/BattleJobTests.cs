@@ -377,6 +377,7 @@ namespace App.Tests
 		static TimedDuel AnnasDuel ()
 		{
 			SQLiteManager.SyncConnection.CreateTable<Fight> ();
+			SQLiteManager.SyncConnection.CreateTable<FightAnswer> ();
 			CoreScope.Field (typeof (OpinionQuestion), "_list").SetValue (null, null);
 			SignedIn ("anna");
 			var benFight = new Fight { battle = 7 };

@@ -20,6 +20,8 @@ namespace App.Tests
 		{
 			var fight = new Fight { battle = battle, time = 42 };
 			fight.Save ();
+			fight.answers.Add (new FightAnswer { question = battle, IsCorrect = true });
+			fight.SaveAnswers ();
 			return fight;
 		}
 
@@ -29,6 +31,7 @@ namespace App.Tests
 			using (var server = new TestServer ())
 			using (new CoreScope (server.Url)) {
 				SQLiteManager.SyncConnection.CreateTable<Fight> ();
+				SQLiteManager.SyncConnection.CreateTable<FightAnswer> ();
 				server.Refuse ();
 				var first = Saved (1);
 				await first.SyncToServer ();
@@ -45,7 +48,11 @@ namespace App.Tests
 				foreach (var battle in new [] { 3, 4, 5 })
 					Saved (battle);
 				server.Answer = (r, b) => {
-					var battle = JsonDocument.Parse (b).RootElement.GetProperty ("battle").GetInt32 ();
+					var fight = JsonDocument.Parse (b).RootElement;
+					var battle = fight.GetProperty ("battle").GetInt32 ();
+					// A stored fight is sent again with the answers stored with it.
+					if (!fight.GetProperty ("answers").EnumerateArray ().Any (a => a.GetProperty ("question").GetInt32 () == battle))
+						return Tuple.Create (500, "");
 					return battle == 3 ? Tuple.Create (400, "{}") : battle == 4 ? Tuple.Create (503, "") : Tuple.Create (201, "{}");
 				};
 				await Fight.SyncAllToServer ();

@@ -11,7 +11,7 @@ namespace App.Core.Model
 {
     /// <summary>
     /// One player's result in a battle, queued locally until the server accepts it. Answer lists
-    /// are not stored as columns.
+    /// are not columns and live in the FightAnswer table.
     /// </summary>
     public class Fight
     {
@@ -50,17 +50,39 @@ namespace App.Core.Model
 
         public static List<Fight> LoadFights()
         {
-            return SQLiteManager.SyncConnection.Table<Fight>().ToList();
+            var fights = SQLiteManager.SyncConnection.Table<Fight>().ToList();
+
+            foreach (var fight in fights)
+            {
+                fight.answers = SQLiteManager.SyncConnection.Table<FightAnswer>().Where(a => a.FightId == fight.Id && a.IsOpinion == false).ToList();
+                fight.opinion_answers = SQLiteManager.SyncConnection.Table<FightAnswer>().Where(a => a.FightId == fight.Id && a.IsOpinion == true).ToList();
+            }
+
+            return fights;
         }
 
         public void Save()
         {
-            // Insert assigns Id through AutoIncrement. The answer lists are not saved here.
+            // Insert assigns Id through AutoIncrement. The answers are saved by SaveAnswers once given.
             SQLiteManager.SyncConnection.Insert(this);
+        }
+
+        public void SaveAnswers()
+        {
+            foreach (var answer in answers.Concat(opinion_answers))
+            {
+                answer.FightId = this.Id;
+                answer.Save();
+            }
         }
 
         public void Delete()
         {
+            foreach (var answer in answers.Concat(opinion_answers))
+            {
+                answer.Delete();
+            }
+
             SQLiteManager.SyncConnection.Delete(this);
         }
 

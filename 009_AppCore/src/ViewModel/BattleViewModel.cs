@@ -408,6 +408,7 @@ namespace App.Core.ViewModel
                     Fight.answers.Add(question.CreateBattleAnswer());
                 }
             }
+            Fight.SaveAnswers();
 
             SaveFightCommand.Execute(null);
         }
