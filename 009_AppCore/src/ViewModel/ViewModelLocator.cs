@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using CommonServiceLocator;
+
 using GalaSoft.MvvmLight.Ioc;
 
 namespace App.Core.ViewModel
@@ -146,5 +150,31 @@ namespace App.Core.ViewModel
         /// </summary>
         public const string BattleHomeIsChallenge = "BattleHomeIsChallenge";
         #endregion
+
+        /// <summary>
+        /// Runs once, before the first use of the type. It sends the common service locator to the
+        /// same SimpleIoc container that the view models resolve services from, so both lookups see
+        /// the same registrations.
+        /// </summary>
+        static ViewModelLocator()
+        {
+            ServiceLocator.SetLocatorProvider(() => new SimpleIocServiceLocator());
+        }
+
+        /// <summary>
+        /// SimpleIoc implements no IServiceLocator of CommonServiceLocator 2, so this hands its calls on.
+        /// </summary>
+        class SimpleIocServiceLocator : ServiceLocatorImplBase
+        {
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                return SimpleIoc.Default.GetInstance(serviceType, key);
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return SimpleIoc.Default.GetAllInstances(serviceType);
+            }
+        }
     }
 }
