@@ -28,18 +28,6 @@ namespace App.Tests
 
 		public BattleJobTests (ITestOutputHelper output) { _out = output; }
 
-		static async Task OnServer (Func<Task> job)
-		{
-			var server = Server.Program.Build (new [] { "--urls", "http://localhost:8000" });
-			await server.StartAsync ();
-			try {
-				await job ();
-			} finally {
-				await server.StopAsync ();
-				await server.DisposeAsync ();
-			}
-		}
-
 		// The app started on a phone of its own with English chosen, the seeded user (if any) signed in, and Battle opened.
 		static HostSession Battle (string user, string password, Action<HostSession> onHome = null)
 		{
@@ -169,7 +157,7 @@ namespace App.Tests
 		}
 
 		[Fact]
-		public Task J16_BattleHomeListsTheOpenChallengesAndARejectedOneLeaves () => OnServer (async () => {
+		public Task J16_BattleHomeListsTheOpenChallengesAndARejectedOneLeaves () => HostSession.WithServer (async () => {
 			using (var app = Battle (null, null)) {
 				var screen = Screen (app);
 				Assert.Contains ("errorTitle BaseTextView \"ACCOUNT REQUIRED\"", screen);
@@ -197,7 +185,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J18_SearchAPlayerFindsNobodyOrBenAndChallengesHim () => OnServer (async () => {
+		public Task J18_SearchAPlayerFindsNobodyOrBenAndChallengesHim () => HostSession.WithServer (async () => {
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("tap battleHomeSearch"));
 				var screen = Screen (app);
@@ -233,7 +221,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J20_J21_TwoPlayersDuelAndEachSeesTheWinnerAndScoresTheServerComputed () => OnServer (async () => {
+		public Task J20_J21_TwoPlayersDuelAndEachSeesTheWinnerAndScoresTheServerComputed () => HostSession.WithServer (async () => {
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("back", "tap include_home_first_tab_topic_quiz"));
 				Assert.Contains ("fragment_list_view ListView", Until (app, "TopicsActivity"));
@@ -271,7 +259,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J17_RandomOpensABattleTheNextRandomPlayerJoins () => OnServer (async () => {
+		public Task J17_RandomOpensABattleTheNextRandomPlayerJoins () => HostSession.WithServer (async () => {
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("tap battleHomeRandom"));
 				Assert.Contains ("opponentStatus TextView \"Waiting for an opponent.\"", Duel (app));
@@ -285,7 +273,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J22_HistoryListsTheFinishedBattlesAndOpensTheirResults () => OnServer (async () => {
+		public Task J22_HistoryListsTheFinishedBattlesAndOpensTheirResults () => HostSession.WithServer (async () => {
 			var won = await Finished ("anna", "ben");
 			await Finished ("carla", "anna");
 			using (var app = Battle ("anna", "anna1234")) {
@@ -312,7 +300,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J19_FacebookFriendsAreThePlayersWhoLinkedFacebook () => OnServer (async () => {
+		public Task J19_FacebookFriendsAreThePlayersWhoLinkedFacebook () => HostSession.WithServer (async () => {
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("tap battleHomeFacebookFriends"));
 				var screen = Screen (app);
@@ -335,7 +323,7 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task J26_ANotificationOpensTheBattleHomeOrTheResult () => OnServer (async () => {
+		public Task J26_ANotificationOpensTheBattleHomeOrTheResult () => HostSession.WithServer (async () => {
 			var id = await Finished ("ben", "anna");
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("back"));

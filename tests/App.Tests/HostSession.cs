@@ -40,6 +40,19 @@ namespace App.Tests
 
 		public Host.Host Host { get; private set; }
 
+		// Runs a job against a fresh stubs/Server on http://localhost:8000/, the Development profile's address.
+		public static async Task WithServer (Func<Task> job)
+		{
+			var server = Server.Program.Build (new [] { "--urls", "http://localhost:8000" });
+			await server.StartAsync ();
+			try {
+				await job ();
+			} finally {
+				await server.StopAsync ();
+				await server.DisposeAsync ();
+			}
+		}
+
 		// A client of the server signed in as the user, as another phone would be.
 		public static async Task<HttpClient> SignedIn (Server.User user)
 		{

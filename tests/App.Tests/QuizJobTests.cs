@@ -18,22 +18,15 @@ namespace App.Tests
 	public class QuizJobTests
 	{
 		// Runs a job on the topics screen (Home, tab 1 "Quiz"), from the first start with English chosen, against a fresh stubs/Server.
-		static async Task OnTopics (Action<HostSession> job)
-		{
-			var server = Server.Program.Build (new [] { "--urls", "http://localhost:8000" });
-			await server.StartAsync ();
-			try {
-				using (var app = new HostSession ("en-US")) {
-					Assert.Equal ("", app.Start ());
-					Shows (app, "SelectLanguageActivity\n");
-					Assert.Equal ("", app.Run ("tap SubmitLanguage", "tap include_home_first_tab_topic_quiz"));
-					job (app);
-				}
-			} finally {
-				await server.StopAsync ();
-				await server.DisposeAsync ();
+		static Task OnTopics (Action<HostSession> job) => HostSession.WithServer (() => {
+			using (var app = new HostSession ("en-US")) {
+				Assert.Equal ("", app.Start ());
+				Shows (app, "SelectLanguageActivity\n");
+				Assert.Equal ("", app.Run ("tap SubmitLanguage", "tap include_home_first_tab_topic_quiz"));
+				job (app);
 			}
-		}
+			return Task.CompletedTask;
+		});
 
 		// The screen once it shows the text: a person looks again while the app works in the background (10 s at most).
 		static string Shows (HostSession app, string text)
