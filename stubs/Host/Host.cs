@@ -1,6 +1,6 @@
 // The start, standing in for the phone: creates the app's Application through the Android stand-in, starts its launcher
 // activity, pumps the main queue, then reads commands: screen, tap ID [TEXT], type ID TEXT, item ID N, touch ID [N], wait MS, pick FILE (answers
-// the gallery), back, quit (ID: a Resource.Id name; TEXT picks among views of one id; touch: a finger down and up on the view or its child N).
+// the gallery), back, quit (closes every screen; ID: a Resource.Id name; TEXT picks among views of one id; touch: a finger down and up on the view or its child N).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -61,8 +61,9 @@ namespace Host
 			try {
 				switch (words.Length == 0 ? "" : words [0]) {
 				case "":
-				case "quit":
 					return "";
+				case "quit":
+					return Step (() => Platform.Activities.Reverse ().ToList ().ForEach (a => a.Finish ()));
 				case "screen":
 					return Screen ();
 				case "tap":

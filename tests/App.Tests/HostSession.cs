@@ -89,9 +89,10 @@ namespace App.Tests
 			return string.Concat (commands.Select (Host.Run));
 		}
 
-		// Closes every screen and lets the queue run out.
-		static void Close ()
+		// Closes every screen and lets the queue and the app's work run out, such as the attempt that a quiz left open saves.
+		void Close ()
 		{
+			Host?.Run ("quit");
 			foreach (var activity in Platform.Activities.Reverse ().ToList ())
 				activity.Finish ();
 			Looper.MainLooper.RunUntilIdle ();
