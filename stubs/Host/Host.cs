@@ -242,8 +242,11 @@ namespace Host
 			var host = new Host ();
 			Console.Write (host.Start ());
 			string line;
-			while ((line = Console.ReadLine ()) != null && line.Trim () != "quit")
+			while ((line = Console.ReadLine ()) != null) {
 				Console.Write (host.Run (line));
+				if (line.Trim () == "quit")
+					break;
+			}
 		}
 	}
 }
