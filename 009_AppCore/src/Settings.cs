@@ -210,7 +210,7 @@ namespace App.Core {
                     case Profile.Stage:
                         return "https://static.stage.backend.example/";
                     case Profile.Development:
-                        return "http://localhost:8000/";
+                        return "http://localhost:8000/static/";
                     default:
                         return "https://static.backend.example/";
                 }

@@ -1,5 +1,6 @@
 // The start, standing in for the phone: creates the app's Application through the Android stand-in, starts its launcher
-// activity, pumps the main queue, then reads commands: screen, tap ID [TEXT], type ID TEXT, item ID N, touch ID [N], wait MS, pick FILE (answers
+// activity, pumps the main queue, then reads commands: screen, tap ID [TEXT], type ID TEXT, key ID (the keyboard's action key), item ID N,
+// touch ID [N], seek ID N (moves a slider to step N), push TYPE [BATTLEID] [TEXT] (the user opens a notification), wait MS, pick FILE (answers
 // the gallery), back, quit (closes every screen; ID: a Resource.Id name; TEXT picks among views of one id; touch: a finger down and up on the view or its child N).
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ namespace Host
 	{
 		// After each step the main queue is pumped while the app is at work, see Pump.
 		public int Quiet = 300, Timeout = 30000;
-		int _toasts, _intents;
+		int _intents;
 		// The app's work is what runs in the context of a step, and what that starts: threads at it and web requests under way.
 		static readonly AsyncLocal<bool> _step = new AsyncLocal<bool> (c => {
 			if (c.ThreadContextChanged)
@@ -74,6 +75,16 @@ namespace Host
 				case "type":
 					var text = (TextView)Find (words [1]);
 					return Step (() => { text.RequestFocus (); text.Text = words.Length > 2 ? words [2] : ""; });
+				case "key":
+					var field = (TextView)Find (words [1]);
+					return Step (() => field.OnEditorAction (field.ImeOptions));
+				case "seek":
+					var seekBar = (SeekBar)Find (words [1]);
+					if (!seekBar.Enabled)
+						return "error: " + words [1] + " is disabled\n";
+					return Step (() => seekBar.Progress = int.Parse (words [2]));
+				case "push":
+					return Push (words [1], words.Length > 2 ? words [2] : "");
 				case "item":
 					return Item (Find (words [1]), int.Parse (words [2].Trim ()));
 				case "pick":
@@ -89,7 +100,7 @@ namespace Host
 				case "back":
 					return Step (Platform.Back);
 				default:
-					return "error: unknown command " + words [0] + " (screen, tap ID [TEXT], type ID TEXT, item ID N, touch ID [N], wait MS, pick FILE, back, quit)\n";
+					return "error: unknown command " + words [0] + " (screen, tap ID [TEXT], type ID TEXT, key ID, item ID N, touch ID [N], seek ID N, push TYPE [BATTLEID] [TEXT], wait MS, pick FILE, back, quit)\n";
 				}
 			} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is InvalidCastException || e is ArgumentException) {
 				return "error: " + (e is ArgumentException ? e.Message : line.Trim () + ": wrong arguments") + "\n";
@@ -106,6 +117,23 @@ namespace Host
 			if (view is ListView list)
 				return Step (() => { if (!list.PerformItemClick (row, n, list.Adapter.GetItemId (n))) row.PerformClick (); });
 			return Step (() => row.PerformClick ());
+		}
+
+		// A notification the user opens, delivered through the handler that the app gave the push stand-in.
+		string Push (string type, string rest)
+		{
+			var push = (Com.OneSignal.Abstractions.OneSignalShared)Com.OneSignal.OneSignal.Current;
+			if (push.Opened == null)
+				return "error: no notification handler\n";
+			var notification = new Com.OneSignal.Abstractions.OSNotification ();
+			notification.payload.additionalData ["type"] = type;
+			var words = rest.Split (new [] { ' ' }, 2);
+			if (int.TryParse (words [0], out _)) {
+				notification.payload.additionalData ["battleId"] = words [0];
+				rest = words.Length > 1 ? words [1] : "";
+			}
+			notification.payload.body = rest;
+			return Step (() => push.Opened (new Com.OneSignal.Abstractions.OSNotificationOpenedResult { notification = notification }));
 		}
 
 		// Runs an action on the main thread and pumps; a crash of the app is printed.
@@ -185,7 +213,7 @@ namespace Host
 						yield return v;
 		}
 
-		// The current activity's visible views, the open dialog, and the toasts and outside intents since the last screen.
+		// The current activity's visible views, the open dialog, and the outside intents since the last screen.
 		string Screen ()
 		{
 			var s = new StringBuilder ();
@@ -197,11 +225,8 @@ namespace Host
 				s.Append ("dialog\n");
 				Print (s, Platform.CurrentDialog.Window.DecorView, 1, null);
 			}
-			foreach (var t in Platform.Toasts.Skip (_toasts))
-				s.Append ("toast \"" + t + "\"\n");
 			foreach (var i in Platform.Intents.Skip (_intents))
 				s.Append ("intent " + i + "\n");
-			_toasts = Platform.Toasts.Count;
 			_intents = Platform.Intents.Count;
 			return s.ToString ();
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the app's backend: a small local server of the REST API (API.md), the OAuth2 token endpoints,
+// Stand-in for the app's backend: a small local server of the REST API under /api/v1 that the app calls, the OAuth2 token endpoints,
 // the news feeds and the useful links page, keeping its data in memory, seeded from seed.json.
 using System;
 using System.IO;

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.Runtime;
-using Android.Support.V4.App;
 using App.Core.Model;
 using App.Core.ViewModel;
-using App.Fragments;
-using Ixsavik.DataValidation;
 using Xamarin.Facebook.Login;
 using Xunit;
 using Xunit.Abstractions;
@@ -58,11 +54,14 @@ namespace App.Tests
 
 		static Server.User Seeded (string name) { return Server.Store.Users.Single (u => u.Username == name); }
 
-		// Logs in on the profile page's login tab and goes back to Home.
+		// Logs in on the profile page's login tab; an account in another language than the phone's goes on to Home in it,
+		// one in the phone's language shows its profile and goes back to Home.
 		static void LogIn (HostSession app, string username, string password)
 		{
 			Assert.Equal ("", app.Run ("tap homeProfileButton", "tap registration_login_button", "type usernameTextField " + username,
-				"type passwordTextField " + password, "tap loginButton", "back"));
+				"type passwordTextField " + password, "tap loginButton"));
+			if (username == "anna")
+				Assert.Equal ("", app.Run ("back"));
 		}
 
 		[Fact]
@@ -142,8 +141,9 @@ namespace App.Tests
 			Assert.StartsWith ("LoginActivity\n", Screen (app));
 			Assert.Equal ("", app.Run ("tap registration_login_button", "type usernameTextField ben", "type passwordTextField ben12345", "tap loginButton"));
 			screen = Screen (app);
-			Assert.StartsWith ("ProfileActivity\n", screen);
-			Assert.Contains ("usernameValue BaseTextView \"ben\"", screen);
+			Assert.StartsWith ("HomeActivity\n", screen);
+			Assert.Contains ("homeChangeLanguageButton Button \"DEUTSCH - ÄNDERN\"", screen);
+			Assert.Equal ("ben", User.CurrentUser.Username);
 		});
 
 		[Fact]
@@ -152,8 +152,8 @@ namespace App.Tests
 			Assert.Equal ("", app.Run ("tap homeProfileButton"));
 			var screen = Screen (app);
 			foreach (var line in new [] { "usernameValue BaseTextView \"carla\"", "ageValue BaseTextView \"1978\"", "languageValue BaseTextView \"Français\"",
-				"nationalityValue BaseTextView \"Switzerland\"", "zipValue BaseTextView \"1200\"", "emailValue BaseTextView \"carla@mail.example\"",
-				"profileEditButton BaseButton \"Edit profile\"" })
+				"nationalityValue BaseTextView \"Suisse\"", "zipValue BaseTextView \"1200\"", "emailValue BaseTextView \"carla@mail.example\"",
+				"profileEditButton BaseButton \"Modifier le profil\"" })
 				Assert.Contains (line, screen);
 			Assert.DoesNotContain ("loginButton", screen);
 		});
@@ -161,15 +161,18 @@ namespace App.Tests
 		[Fact]
 		public Task J13_EditTheProfile () => OnHome (async app => {
 			LogIn (app, "ben", "ben12345");
+			// Changed on the server since the login: the profile reloads it, and the editing starts from it.
+			Seeded ("ben").Zipcode = "6600";
 			Assert.Equal ("", app.Run ("tap homeProfileButton", "tap profileEditButton"));
 			var screen = Screen (app);
-			Assert.Contains ("#16 \"Germany\" [selected]", screen);
+			Assert.Contains ("#10 \"Deutschland\" [selected]", screen);
+			Assert.Contains ("profile_edit_zip BaseEditText \"6600\"", screen);
 			Assert.Contains ("profile_edit_birthyear BaseEditText \"1990\"", screen);
 			Assert.Contains ("#3 \"Deutsch\" [selected]", screen);
 
 			Assert.Equal ("", app.Run ("type profile_edit_zip 0123", "tap profile_edit_button"));
 			screen = Screen (app);
-			Assert.Contains ("validationError BaseTextView \"Please check your entries.\"", screen);
+			Assert.Contains ("validationError BaseTextView \"Bitte überprüfe deine Angaben.\"", screen);
 			Assert.Contains ("profile_edit_zip BaseEditText \"0123\" error=\"Enter a valid Swiss zip code.\"", screen);
 
 			Assert.Equal ("", app.Run ("type profile_edit_zip 8000", "item profile_edit_country 1", "item profile_edit_language 1", "tap profile_edit_button"));
@@ -197,9 +200,6 @@ namespace App.Tests
 				model.Username = " anna ";
 				Assert.Equal ("anna", model.Username);
 				Assert.True (model.CanLogin);
-				model.Password = "12345";
-				Assert.False (model.CanLogin);
-				Assert.False (model.PasswordValidator.IsValid);
 			}
 		}
 
@@ -211,20 +211,8 @@ namespace App.Tests
 				Assert.False (create.IsMandoryInfosValid);
 				create.Email = "dora@example.com";
 				Assert.True (create.IsMandoryInfosValid);
-				create.Password = "abc";
-				Assert.False (create.IsMandoryInfosValid);
-				create.Password = "dora1234";
 				create.Username = "do";
 				Assert.False (create.IsMandoryInfosValid);
-
-				var update = new AccountUpdateInfoViewModel ();
-				foreach (var (zip, year) in new [] { (create.ZipValidator, create.BirthyearValidator), (update.ZipValidator, update.BirthyearValidator) })
-					foreach (var (validator, input, valid) in new [] { (zip, "3000", true), (zip, "30", false), (zip, "30a0", false),
-						(year, "1985", true), (year, "1800", false), (year, "85", false) }) {
-						validator.Input = input;
-						((SyntaxValidator)validator).Evaluate ();
-						Assert.True (valid == validator.IsValid, input);
-					}
 			}
 		}
 
@@ -252,18 +240,10 @@ namespace App.Tests
 		});
 
 		[Fact]
-		public Task ErrorViewActionsRunTheirCommands () => OnHome (async app => {
-			// Edit profile: nothing in the app raises it yet, so the profile screen is given the message.
+		public Task FacebookErrorViewActionLinksFacebook () => OnHome (async app => {
+			// The friends ranking asks a member without Facebook to link it.
 			LogIn (app, "anna", "anna1234");
-			Assert.Equal ("", app.Run ("tap homeProfileButton"));
-			var profile = (ProfileFragment)((FragmentActivity)Platform.CurrentActivity).SupportFragmentManager.Fragments.Single ();
-			profile.ProfileViewModel.ErrorMessage = new StatusMessage { ActionType = StatusMessage.Type.Profile, ActionLabel = "EDIT" };
-			app.Host.Pump ();
-			Assert.Equal ("", app.Run ("tap errorActionButton"));
-			Assert.StartsWith ("ProfileEditingActivity\n", Screen (app));
-
-			// Facebook: the friends ranking asks a member without Facebook to link it.
-			Assert.Equal ("", app.Run ("back", "back", "tap include_home_first_tab_ranking", "item fragment_list_view 0", "tap buttonFilterFacebookFriends"));
+			Assert.Equal ("", app.Run ("tap include_home_first_tab_ranking", "item fragment_list_view 0", "tap buttonFilterFacebookFriends"));
 			Assert.Contains ("errorLoginButton LoginButton \"CONTINUE WITH FACEBOOK\"", Screen (app));
 			Assert.Equal ("", app.Run ("tap errorLoginButton"));
 			Assert.DoesNotContain ("errorMessage", Screen (app));

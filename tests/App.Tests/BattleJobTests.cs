@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.OS;
 using Android.Runtime;
-using Android.Views.InputMethods;
 using Android.Widget;
 using App.Core.Model;
 using App.Core.ViewModel;
@@ -70,12 +69,6 @@ namespace App.Tests
 		}
 
 		// What the host has no command for: the keyboard's action key, and dragging a slider.
-		static void Submit (HostSession app, int id)
-		{
-			var field = Platform.CurrentActivity.FindViewById<TextView> (id);
-			OnMain (app, () => { field.OnEditorAction (ImeAction.Search); return Task.CompletedTask; });
-		}
-
 		static void Scroll (HostSession app, int id)
 		{
 			var list = Platform.CurrentActivity.FindViewById<Android.Support.V7.Widget.RecyclerView> (id);
@@ -192,26 +185,26 @@ namespace App.Tests
 				Assert.StartsWith ("BattleSearchActivity\n", screen);
 				Assert.Contains ("sectionNameTextView TextView \"TOP PLAYERS\"", screen);
 				Assert.Equal ("", app.Run ("type BattleSearchTextView nobody"));
-				Submit (app, App.Resource.Id.BattleSearchTextView);
+				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
 				screen = Screen (app);
 				Assert.Contains ("sectionMessageTextView TextView \"NO PLAYERS FOUND\"", screen);
 				lock (Server.Store.Gate)
 					for (var i = 0; i < 12; i++)
 						Server.Store.Users.Add (new Server.User { Id = 100 + i, Username = "player" + i, Password = "player1234", IsValidMember = true });
 				Assert.Equal ("", app.Run ("type BattleSearchTextView player"));
-				Submit (app, App.Resource.Id.BattleSearchTextView);
+				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
 				Assert.Equal (10, Regex.Matches (Screen (app), "usernameView BaseTextView \"player").Count);
 				Scroll (app, App.Resource.Id.BattleSearchResultsView);
 				Assert.Equal (12, Regex.Matches (Screen (app), "usernameView BaseTextView \"player").Count);
 				Assert.Equal ("", app.Run ("type BattleSearchTextView ben"));
-				Submit (app, App.Resource.Id.BattleSearchTextView);
+				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
 				screen = Screen (app);
 				Assert.Contains ("usernameView BaseTextView \"ben\"", screen);
 				// Meanwhile ben challenges anna: the row's challenge fails, the search screen shows why, and the search offers to play.
 				Assert.True ((await (await As ("ben")).PostAsJsonAsync ("api/v1/battles/", new { opponent = "anna" })).IsSuccessStatusCode);
 				Assert.Equal ("", app.Run ("tap rowActionButton CHALLENGE"));
 				Assert.Contains ("errorTitle BaseTextView \"SOMETHING WENT WRONG\"", Screen (app));
-				Submit (app, App.Resource.Id.BattleSearchTextView);
+				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
 				Assert.Equal ("", app.Run ("tap rowActionButton PLAY"));
 				screen = Duel (app);
 				Assert.StartsWith ("BattleActivity\n", screen);
@@ -228,7 +221,7 @@ namespace App.Tests
 				Assert.Equal ("", app.Run ("back", "tap include_home_first_tab_battle_mode"));
 				Until (app, "BattleHomeActivity");
 				Assert.Equal ("", app.Run ("tap battleHomeSearch", "type BattleSearchTextView ben"));
-				Submit (app, App.Resource.Id.BattleSearchTextView);
+				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
 				Assert.Equal ("", app.Run ("tap rowActionButton CHALLENGE"));
 				var asked = new List<string> ();
 				var screen = Play (app, true, asked);
@@ -240,20 +233,20 @@ namespace App.Tests
 			}
 			using (var app = Battle ("ben", "ben12345")) {
 				Assert.Contains ("battle_open_challenge_participant_name BaseTextView \"Anna Meier\"", Screen (app));
-				Assert.Equal ("", app.Run ("tap buttonBattleChallengeRight Play"));
+				Assert.Equal ("", app.Run ("tap buttonBattleChallengeRight Spielen"));
 				var screen = Play (app, false);
 				var battle = (await Get ("ben", "battles/history/"))[0];
 				Assert.Equal ("finished", battle.GetProperty ("status").GetString ());
 				int anna = Total (battle.GetProperty ("fight_opener")), ben = Total (battle.GetProperty ("fight_closer"));
 				Assert.True (anna >= 5 * 55 + 10 && ben == 0);
-				Assert.Contains ("result_title BaseTextView \"LOST\"", screen);
+				Assert.Contains ("result_title BaseTextView \"VERLOREN\"", screen);
 				Assert.Contains ("result_score_value BaseTextView \"0\"", screen);
-				Assert.Contains ("result_title2 BaseTextView \"WON\"", screen);
+				Assert.Contains ("result_title2 BaseTextView \"GEWONNEN\"", screen);
 				Assert.Contains ("result_score_value2 BaseTextView \"" + anna + "\"", screen);
 				Assert.Equal ("", app.Run ("tap fragmentBattleResultShareButton"));
 				Assert.Contains ("intent ", Screen (app));
-				Assert.Equal ("", app.Run ("tap fragmentBattleResultChallengeButton Challenge"));
-				Assert.Contains ("opponentStatus TextView \"anna has not played yet.\"", Duel (app));
+				Assert.Equal ("", app.Run ("tap fragmentBattleResultChallengeButton Herausfordern"));
+				Assert.Contains ("opponentStatus TextView \"anna hat noch nicht gespielt.\"", Duel (app));
 				Assert.Equal (1, (await Get ("anna", "battles/challenges/")).GetArrayLength ());
 			}
 		});
@@ -266,7 +259,7 @@ namespace App.Tests
 			}
 			using (var app = Battle ("ben", "ben12345")) {
 				Assert.Equal ("", app.Run ("tap battleHomeRandom"));
-				Assert.Contains ("opponentStatus TextView \"anna has not played yet.\"", Duel (app));
+				Assert.Contains ("opponentStatus TextView \"anna hat noch nicht gespielt.\"", Duel (app));
 			}
 			var battle = (await Get ("anna", "battles/challenges/"))[0];
 			Assert.Equal ("ben", battle.GetProperty ("opponent_closer").GetProperty ("username").GetString ());
@@ -314,11 +307,13 @@ namespace App.Tests
 				var screen = Screen (app);
 				Assert.Contains ("battle_open_challenge_participant_name BaseTextView \"ben\"", screen);
 				Assert.DoesNotContain ("anna", screen);
+				Assert.DoesNotContain ("buttonBattleChallengeLeft", screen);
+				Assert.DoesNotContain ("new_battleopenchallenge_notify", screen);
 				Assert.Equal ("", app.Run ("tap fragmentBattleFacebookInvitFriendsButton", "wait 1200"));
 				screen = Screen (app);
 				Assert.Contains ("dialog\n", screen);
-				Assert.Equal ("", app.Run ("tap android:button1", "tap buttonBattleChallengeRight CHALLENGE"));
-				Assert.Contains ("opponentStatus TextView \"ben has not played yet.\"", Duel (app));
+				Assert.Equal ("", app.Run ("tap android:button1", "tap buttonBattleChallengeRight DÉFIER"));
+				Assert.Contains ("opponentStatus TextView \"ben n'a pas encore joué.\"", Duel (app));
 			}
 		});
 
@@ -327,21 +322,11 @@ namespace App.Tests
 			var id = await Finished ("ben", "anna");
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("back"));
-				var push = (Com.OneSignal.Abstractions.OneSignalShared)Com.OneSignal.OneSignal.Current;
-				Action<string, object> open = (type, battle) => OnMain (app, () => {
-					var n = new Com.OneSignal.Abstractions.OSNotification ();
-					n.payload.body = "Ben Keller";
-					n.payload.additionalData ["type"] = type;
-					if (battle != null)
-						n.payload.additionalData ["battleId"] = battle;
-					push.Opened (new Com.OneSignal.Abstractions.OSNotificationOpenedResult { notification = n });
-					return Task.CompletedTask;
-				});
-				open ("battle_result", id);
+				Assert.Equal ("", app.Run ("push battle_result " + id + " Ben Keller"));
 				var screen = Until (app, "BattleResultActivity");
 				Assert.Contains ("result_title BaseTextView \"LOST\"", screen);
 				Assert.Contains ("result_title_prefix2 BaseTextView \"Ben Keller\"", screen);
-				open ("battle_challenge", null);
+				Assert.Equal ("", app.Run ("push battle_challenge"));
 				Until (app, "BattleHomeActivity");
 			}
 		});
@@ -358,7 +343,13 @@ namespace App.Tests
 		class TimedDuel : BattleViewModel
 		{
 			public TimedDuel (Battle battle) : base (battle) { }
-			public void Tick (double seconds) { HandleTimer (null, new System.Timers.ElapsedEventArgs (_timerStartedAt.AddSeconds (seconds))); }
+			// The question was asked the given seconds ago.
+			public void Tick (double seconds)
+			{
+				var now = DateTime.Now;
+				_timerStartedAt = now.AddSeconds (-seconds);
+				HandleTimer (null, new System.Timers.ElapsedEventArgs (now));
+			}
 		}
 
 		// Anna's duel against Ben, who answered the first question right after 3.7 s and the second wrong.
@@ -417,6 +408,7 @@ namespace App.Tests
 				duel.Tick (60.2);
 				Assert.Equal (0, duel.Countdown);
 				Assert.False (duel.CurrentQuestion.AnswerIsCorrect);
+				Assert.InRange (duel.CurrentQuestion.AnswerDelay, 60200, 61000);
 				Assert.Equal (0, duel.Score);
 				Assert.Equal (57, duel.OpponentScore);
 				duel.PauseQuiz ();

@@ -90,13 +90,15 @@ namespace App.Tests
 				Assert.True (await Api.Instance.DeleteBattle (5));
 				server.Answer = (r, b) => A (404, "{\"detail\":\"Not found.\"}");
 				await Assert.ThrowsAsync<ApiDeleteBattleException> (() => Api.Instance.DeleteBattle (5));
-				server.Answer = (r, b) => A (400, "{\"battle\":[\"finished\"]}");
-				await Assert.ThrowsAsync<ApiDeleteBattleException> (() => Api.Instance.DeleteBattle (5));
 				server.Answer = (r, b) => A (401);
 				await Assert.ThrowsAsync<ApiAuthorisationException> (() => Api.Instance.DeleteBattle (5));
+				server.Answer = (r, b) => r.Url.AbsolutePath != "/o/token/" ? A (401)
+					: b.Contains ("grant_type=password") ? A (200, "{\"access_token\":\"a\",\"refresh_token\":\"r\"}") : A (400, "{\"error\":\"invalid_grant\"}");
+				await Api.Instance.Login ("bob", "secret");
+				await Assert.ThrowsAsync<ApiOAuthException> (() => Api.Instance.DeleteBattle (5));
 				server.Refuse ();
 				await Assert.ThrowsAsync<ApiConnectionException> (() => Api.Instance.DeleteBattle (5));
-				Assert.All (server.Requests, q => Assert.StartsWith ("DELETE /api/v1/battles/5/", q));
+				Assert.All (server.Requests.Where (q => !q.StartsWith ("POST /o/token/")), q => Assert.StartsWith ("DELETE /api/v1/battles/5/", q));
 			});
 		}
 

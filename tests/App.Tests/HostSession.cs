@@ -97,7 +97,6 @@ namespace App.Tests
 				activity.Finish ();
 			Looper.MainLooper.RunUntilIdle ();
 			Platform.Dialogs.ToList ().ForEach (d => d.Dismiss ());
-			Platform.Toasts.Clear ();
 			Platform.Intents.Clear ();
 		}
 

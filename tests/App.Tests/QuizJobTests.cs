@@ -111,6 +111,7 @@ namespace App.Tests
 			Assert.Contains ("toolbar_solovalue_question BaseTextView \"3/4\"", screen);
 			Assert.Contains ("result_score_value BaseTextView \"2\"", screen);
 			Assert.Contains ("rangeValue BaseTextView \"25\"", screen);
+			Assert.Contains ("rangeValue BaseTextView \"26\"", app.Run ("seek rangeSeekBar 600", "screen"));
 			screen = app.Run ("tap rangeConfirmButton", "tap nextQuestionButton", "wait 1000", "tap questionButton Lake Neuchatel", "wait 3000", "screen");
 			Assert.Contains ("QuestionView_Text BaseTextView \"Should public transport be free for young people?\"", screen);
 			Assert.Contains ("questionButton QuestionButton \"No opinion\"", screen);
@@ -119,8 +120,8 @@ namespace App.Tests
 
 			Until (app, () => Server.Store.Attempts.Any (a => a.User == Me.Id) && LevelAttempt.LoadLevelAttempts ().Count == 0);
 			var attempt = Server.Store.Attempts.Single (a => a.User == Me.Id);
-			Assert.Equal ((11, 3, 4), (attempt.Level, attempt.Correct, attempt.Answers.Count));
-			Assert.Equal (25f, attempt.Answers.Single (a => a.Question == 103).AnswerRange);
+			Assert.Equal ((11, 4, 4), (attempt.Level, attempt.Correct, attempt.Answers.Count));
+			Assert.Equal (26f, attempt.Answers.Single (a => a.Question == 103).AnswerRange);
 			Assert.Equal (9011, attempt.OpinionAnswers.Single ().AnswerOpinion);
 			Assert.Equal (901, SQLiteManager.SyncConnection.Table<AnsweredOpinion> ().Single ().OpinionId);
 		});
@@ -159,17 +160,18 @@ namespace App.Tests
 			Assert.Contains ("android.intent.extra.TEXT=I scored 3 points in Geography, 1!", app.Run ("tap share", "screen"));
 			Assert.Equal ("", app.Run ("touch QuizResultEvaluate_rating 3"));
 			var stars = Platform.CurrentActivity.FindViewById<LinearLayout> (Resource.Id.QuizResultEvaluate_rating);
-			Until (app, () => Enumerable.Range (0, 5).Count (i => ((ImageView)stars.GetChildAt (i)).Drawable.ResourceId == Resource.Drawable.star_orange) == 3);
-			Assert.Equal (3, Server.Store.Ratings [(Me.Id, 11)].Stars);
+			Until (app, () => Enumerable.Range (0, 5).Count (i => ((ImageView)stars.GetChildAt (i)).Drawable.ResourceId == Resource.Drawable.star_orange) == 4);
+			Assert.Equal (4, Server.Store.Ratings [(Me.Id, 11)].Stars);
 
 			Assert.StartsWith ("RankingActivity\n", app.Run ("tap showRanking", "screen"));
 			screen = app.Run ("back", "tap playSameQuiz", "screen");
 			Assert.StartsWith ("QuizActivity\n", screen);
 			Assert.Contains ("toolbar_solovalue_question BaseTextView \"1/4\"", screen);
 			Assert.Contains ("result_score_value BaseTextView \"0\"", screen);
-			screen = app.Run ("tap toolbar_quit", "screen");
+			screen = app.Run ("tap questionButton Bern", "tap nextQuestionButton", "tap toolbar_quit", "screen");
 			Assert.StartsWith ("TopicActivity\n", screen);
 			Assert.Contains (Level (1, "3/4"), screen);
+			Until (app, () => Server.Store.Attempts.Count (a => a.User == Me.Id) == 2);
 		});
 
 		[Fact]

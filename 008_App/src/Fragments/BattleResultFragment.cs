@@ -201,11 +201,10 @@ namespace App.Fragments
 
             _resultView.ViewModelToView();
 
-            // The challenge button needs both the player-level permission and the opponent's
-            // PlayerCanChallenge flag.
+            // The button shows when the opponent offers an action: a challenge when the opponent's
+            // PlayerCanChallenge flag is set, else playing the open battle with them.
             if (BattleResultViewModel.PlayerCanExecuteAction)
             {
-                // An open battle with the opponent is played from the same button.
                 _challengeButton.Visibility = ViewStates.Visible;
                 _challengeButton.Text = TogetherStrings.Localize(BattleResultViewModel.Opponent.PlayerCanChallenge ? "BattleButtonChallenge" : "BattleButtonPlay");
             }

@@ -204,6 +204,7 @@ namespace App.Fragments
         protected override void ViewModelToView()
         {
             UpdateIsBusy();
+            _showUsernameSwitch.Checked = ContributeViewModel.ShowUsername;
 
             _questionField.Validator = ContributeViewModel.QuestionNameValidator;
             _emailAdressField.Validator = ContributeViewModel.EmailAddressValidator;

@@ -58,15 +58,20 @@ namespace App.Fragments
 			_baseStyles = BaseStyles.GetHomeSchema();
 		}
 
-		/// <summary>
-		/// Loading starts once per fragment creation, not on every resume, so the list is not
-		/// refreshed on return.
-		/// </summary>
 		public override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
 
 			AnalyticsHelper.Instance.SendView("FavoriteFurtherInfos");
+		}
+
+		/// <summary>
+		/// Loads the list on every resume, so a favourite removed on its detail screen is gone on
+		/// return.
+		/// </summary>
+		public override void OnResume()
+		{
+			base.OnResume();
 			FavoriteFurtherInfosViewModel.LoadDataCommand.Execute(null);
 		}
 

@@ -100,18 +100,18 @@ namespace App.Views
 
         public bool OnTouchEvaluateStarsViewEvent(MotionEvent e)
         {
-            float x = e.GetX();
+            float x = e.GetX() - GetEvaluateStarsViewLocationInWindow()[0];
 
             // Mirrors x so the first star sits at the right edge in right-to-left layouts.
             if (_isRTL)
             {
-                x = Width - x;
+                x = _evaluateStarsLayout.Width - x;
             }
 
-            // Integer width of one star, e.g. a 250 px row gives 50, so x = 120 gives rating 2.
+            // Integer width of one star, e.g. a 250 px row gives 50, so x = 120 on the row (the third star) gives rating 3.
             var unitWidth = _evaluateStarsLayout.Width / 5;
 
-            var rating = (int)(x / unitWidth);
+            var rating = (int)(x / unitWidth) + 1;
 
             // Move only updates the displayed stars; the choice is reported on Up.
             if (e.Action == MotionEventActions.Move)

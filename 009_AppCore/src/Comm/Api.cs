@@ -203,7 +203,7 @@ namespace App.Core.Comm
             {
                 await SendBody(Request("battles/" + id + "/", Method.DELETE), null);
             }
-            catch (ApiException e) when (!(e is ApiConnectionException || e is ApiAuthorisationException))
+            catch (ApiException e) when (!(e is ApiConnectionException || e is ApiAuthorisationException || e is ApiOAuthException))
             {
                 throw new ApiDeleteBattleException(e.Message);
             }

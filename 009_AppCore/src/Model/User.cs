@@ -114,6 +114,15 @@ namespace App.Core.Model
             else if (!string.IsNullOrEmpty(stored.FacebookAccessToken))
                 Api.Instance.AuthorizeFacebook(stored.FacebookAccessToken);
 
+            return await ReloadUser();
+        }
+
+        /// <summary>
+        /// Loads the current user again from the server; it stays current with its stored credentials.
+        /// </summary>
+        public static async Task<User> ReloadUser()
+        {
+            var stored = CurrentUser;
             return Store(await Api.Instance.GetUser(stored.Username), stored.Password, stored.FacebookAccessToken);
         }
 
@@ -127,7 +136,10 @@ namespace App.Core.Model
         public static async Task<User> LoginUser(string username, string password)
         {
             await Api.Instance.Login(username, password);
-            return Store(await Api.Instance.GetUser(username), password, null);
+            var user = await Api.Instance.GetUser(username);
+            if (!string.IsNullOrEmpty(user.Language))
+                ApplyLanguage(user.Language);
+            return Store(user, password, null);
         }
 
         /// <summary>
@@ -141,14 +153,17 @@ namespace App.Core.Model
             bool sameAccount = user.Username == (changes.Username ?? previous.Username);
 
             if (!string.IsNullOrEmpty(user.Language) && (changes.Language != null || user.Language != previous.Language))
-            {
-                Locale.Instance.ConfigureLanguage(user.Language);
-                TogetherStrings.ResetInstances();
-            }
+                ApplyLanguage(user.Language);
 
             return Store(user,
                 sameAccount ? changes.Password ?? previous.Password : null,
                 changes.FacebookAccessToken ?? (sameAccount ? previous.FacebookAccessToken : null));
+        }
+
+        static void ApplyLanguage(string language)
+        {
+            Locale.Instance.ConfigureLanguage(language);
+            TogetherStrings.ResetInstances();
         }
 
         static User Store(User user, string password, string facebookAccessToken)

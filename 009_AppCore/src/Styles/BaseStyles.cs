@@ -340,7 +340,7 @@ namespace App.Core.Styles
             ColorName primary;
             ColorName secondary;
 
-            // Enum.TryParse also accepts numeric strings such as "7" even when no ColorName has
+            // Enum.TryParse also accepts numeric strings such as "99" even when no ColorName has
             // that value; such a value reaches the switches below and takes their default branch.
             var resultPrimary = Enum.TryParse(colors[0], true, out primary);
             var resultSecondary = Enum.TryParse(colors[1], true, out secondary);

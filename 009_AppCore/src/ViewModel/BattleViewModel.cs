@@ -426,10 +426,8 @@ namespace App.Core.ViewModel
 
             StopTimer();
             CurrentQuestion.AnswerScore = Countdown;
-            // ts.Seconds holds only the seconds within a minute, so a 65.2 s interval gives 5200
-            // ms, not 65200. It stays correct only while a question lasts under one minute.
             TimeSpan ts = _timerStopedAt - _timerStartedAt;
-            CurrentQuestion.AnswerDelay = ts.Seconds * 1000 + ts.Milliseconds;
+            CurrentQuestion.AnswerDelay = (int)ts.TotalMilliseconds;
 
             if (CurrentQuestion.AnswerIsCorrect)
             {

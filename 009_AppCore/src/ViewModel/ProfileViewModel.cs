@@ -30,7 +30,7 @@ namespace App.Core.ViewModel
 
             try
             {
-                CurrentUser = await Api.Instance.GetUser(User.CurrentUser.Username);
+                CurrentUser = await User.ReloadUser();
                 IsReady = true;
             }
             catch (Exception ex)

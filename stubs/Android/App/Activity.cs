@@ -15,7 +15,7 @@ namespace Android.App
 		Window _window;
 
 		public Intent Intent { get; set; }
-		public bool IsFinishing { get; private set; }
+		public bool IsFinishing { get; internal set; }
 		public bool IsTaskRoot { get { return Platform.Activities.FirstOrDefault () == this; } }
 		public Window Window { get { return _window ?? (_window = new Window (this)); } }
 		public LayoutInflater LayoutInflater { get { return LayoutInflater.From (this); } }

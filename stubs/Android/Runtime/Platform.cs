@@ -1,4 +1,4 @@
-// Stand-in for Android.Runtime, plus Platform: the phone's side (activity stack, dialogs, toasts, outside intents, resource names) for the host.
+// Stand-in for Android.Runtime, plus Platform: the phone's side (activity stack, dialogs, outside intents, resource names) for the host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,8 +41,6 @@ namespace Android.Runtime
 		public static List<Dialog> Dialogs { get; } = new List<Dialog> ();
 		// The top dialog showing over the current activity (one of an activity below stays hidden with it).
 		public static Dialog CurrentDialog { get { return Dialogs.LastOrDefault (d => d.Context == CurrentActivity || !(d.Context is Activity)); } }
-		// Texts of the toasts shown, in order.
-		public static List<string> Toasts { get; } = new List<string> ();
 		// Intents started that no activity of the app handles (view a link, share, pick an image, ...).
 		public static List<Intent> Intents { get; } = new List<Intent> ();
 
@@ -52,7 +50,6 @@ namespace Android.Runtime
 		{
 			_activities.Clear ();
 			Dialogs.Clear ();
-			Toasts.Clear ();
 			Intents.Clear ();
 			_waiting.Clear ();
 			Application created = null;
@@ -218,9 +215,11 @@ namespace Android.Runtime
 			});
 		}
 
+		// An activity that leaves the task is finishing, whether it finished itself or the task dropped it.
 		static void Remove (Activity activity)
 		{
 			var top = activity == CurrentActivity;
+			activity.IsFinishing = true;
 			activity.Perform (Activity.Started);
 			_activities.Remove (activity);
 			if (top)

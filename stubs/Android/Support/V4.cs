@@ -1,4 +1,4 @@
-// Stand-in for the support library v4 (Android.Support.V4.App, .Content): fragments and their managers, transactions and back stack, small helpers.
+// Stand-in for the support library v4 (Android.Support.V4.App, .Content): fragments and their managers, transactions, small helpers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,12 +20,6 @@ namespace Android.Support.V4.App
 		public FragmentManager SupportFragmentManager { get { return _fragments ?? (_fragments = new FragmentManager (this, null)); } }
 
 		internal override void Dispatch (int state) { _fragments?.Dispatch (state); }
-
-		public override void OnBackPressed ()
-		{
-			if (!SupportFragmentManager.PopBackStackImmediate ())
-				base.OnBackPressed ();
-		}
 	}
 
 	public class Fragment : Java.Lang.Object
@@ -55,7 +49,6 @@ namespace Android.Support.V4.App
 		public virtual void OnDestroy () { }
 		public virtual void OnSaveInstanceState (Bundle outState) { }
 		public virtual void OnActivityResult (int requestCode, int resultCode, Intent data) { }
-		public virtual void UnregisterForContextMenu (View view) { }
 
 		public void StartActivity (Intent intent) { Platform.StartActivity (Activity, intent, this); }
 		public void StartActivityForResult (Intent intent, int requestCode) { Platform.StartActivity (Activity, intent, this, requestCode); }
@@ -71,7 +64,7 @@ namespace Android.Support.V4.App
 			(View?.Parent as ViewGroup)?.RemoveView (View);
 		}
 
-		internal void MoveTo (int target, bool keep = false)
+		internal void MoveTo (int target)
 		{
 			if (State == 0 && target > 0) {
 				if (!_created) {
@@ -108,7 +101,7 @@ namespace Android.Support.V4.App
 				State = Android.App.Activity.Created;
 			}
 			if (State == Android.App.Activity.Created && target < State) {
-				_children?.Dispatch (keep ? 0 : Android.App.Activity.Destroyed);
+				_children?.Dispatch (Android.App.Activity.Destroyed);
 				DetachView ();
 				View = null;
 				State = 0;
@@ -172,7 +165,6 @@ namespace Android.Support.V4.App
 		readonly FragmentActivity _activity;
 		readonly Fragment _parent;
 		readonly List<Fragment> _added = new List<Fragment> ();
-		readonly List<List<(char Op, Fragment Fragment)>> _backStack = new List<List<(char, Fragment)>> ();
 
 		internal FragmentManager (FragmentActivity activity, Fragment parent)
 		{
@@ -184,7 +176,6 @@ namespace Android.Support.V4.App
 		int HostState { get { return _parent != null ? _parent.State : _activity.State; } }
 
 		public IList<Fragment> Fragments { get { return _added.ToList (); } }
-		public int BackStackEntryCount { get { return _backStack.Count; } }
 
 		public FragmentTransaction BeginTransaction () { return new FragmentTransaction (this); }
 		public Fragment FindFragmentById (int id) { return _added.LastOrDefault (f => f.ContainerId == id); }
@@ -203,9 +194,6 @@ namespace Android.Support.V4.App
 			foreach (var f in _added.ToList ())
 				if (_added.Contains (f))
 					f.MoveTo (state);
-			if (state == Android.App.Activity.Destroyed)
-				foreach (var f in _backStack.SelectMany (r => r).Where (o => o.Op == 'r').Select (o => o.Fragment))
-					f.MoveTo (state);
 		}
 
 		void Attach (Fragment f)
@@ -215,37 +203,20 @@ namespace Android.Support.V4.App
 			f.MoveTo (HostState);
 		}
 
-		void Detach (Fragment f, bool keep)
+		void Detach (Fragment f)
 		{
 			_added.Remove (f);
-			f.MoveTo (keep ? 0 : Android.App.Activity.Destroyed, keep);
-			if (!keep)
-				f.Manager = null;
+			f.MoveTo (Android.App.Activity.Destroyed);
+			f.Manager = null;
 		}
 
-		internal void Execute (List<(char Op, Fragment Fragment)> ops, bool addToBackStack)
+		internal void Execute (List<(char Op, Fragment Fragment)> ops)
 		{
 			foreach (var (op, f) in ops)
 				if (op == 'a')
 					Attach (f);
 				else if (_added.Contains (f))
-					Detach (f, addToBackStack);
-			if (addToBackStack)
-				_backStack.Add (ops);
-		}
-
-		public bool PopBackStackImmediate ()
-		{
-			if (_backStack.Count == 0)
-				return false;
-			var ops = _backStack [_backStack.Count - 1];
-			_backStack.RemoveAt (_backStack.Count - 1);
-			foreach (var (op, f) in Enumerable.Reverse (ops))
-				if (op == 'a')
-					Detach (f, false);
-				else
-					Attach (f);
-			return true;
+					Detach (f);
 		}
 	}
 
@@ -253,7 +224,6 @@ namespace Android.Support.V4.App
 	{
 		readonly FragmentManager _manager;
 		readonly List<(char Op, Fragment Fragment)> _ops = new List<(char, Fragment)> ();
-		bool _addToBackStack;
 
 		internal FragmentTransaction (FragmentManager manager) { _manager = manager; }
 
@@ -283,19 +253,13 @@ namespace Android.Support.V4.App
 			return this;
 		}
 
-		public FragmentTransaction AddToBackStack (string name)
-		{
-			_addToBackStack = true;
-			return this;
-		}
-
 		public FragmentTransaction SetCustomAnimations (int enter, int exit) { return this; }
 		public FragmentTransaction SetCustomAnimations (int enter, int exit, int popEnter, int popExit) { return this; }
 
 		public int Commit ()
 		{
-			_manager.Execute (_ops, _addToBackStack);
-			return _addToBackStack ? _manager.BackStackEntryCount - 1 : -1;
+			_manager.Execute (_ops);
+			return -1;
 		}
 	}
 

@@ -17,21 +17,6 @@ namespace Android.Widget
 		Vertical = 1
 	}
 
-	public enum ToastLength
-	{
-		Short = 0,
-		Long = 1
-	}
-
-	public class Toast : Java.Lang.Object
-	{
-		public string Text { get; set; }
-		public ToastLength Duration { get; set; }
-
-		public static Toast MakeText (Context context, string text, ToastLength duration) { return new Toast { Text = text, Duration = duration }; }
-		public void Show () { Platform.Toasts.Add (Text); }
-	}
-
 	public class TextView : View
 	{
 		string _text = "";

@@ -14,11 +14,8 @@ namespace Xamarin.Facebook
 {
 	public static class FacebookSdk
 	{
-		public static bool IsInitialized { get; private set; }
-
 		public static void SdkInitialize (Context context)
 		{
-			IsInitialized = true;
 		}
 	}
 
@@ -30,8 +27,6 @@ namespace Xamarin.Facebook
 			UserId = userId;
 		}
 
-		/// <summary>The token of the last login, null after a logout.</summary>
-		public static AccessToken CurrentAccessToken { get; internal set; }
 		public string Token { get; private set; }
 		public string UserId { get; private set; }
 	}
@@ -99,11 +94,8 @@ namespace Xamarin.Facebook.AppEvents
 {
 	public static class AppEventsLogger
 	{
-		public static Application ActivatedApplication { get; private set; }
-
 		public static void ActivateApp (Application application)
 		{
-			ActivatedApplication = application;
 		}
 	}
 }
@@ -133,13 +125,11 @@ namespace Xamarin.Facebook.Login
 
 		internal LoginResult LogIn (ICollection<string> permissions)
 		{
-			AccessToken.CurrentAccessToken = new AccessToken (StandInToken, StandInUserId);
-			return new LoginResult (AccessToken.CurrentAccessToken, new List<string> (permissions));
+			return new LoginResult (new AccessToken (StandInToken, StandInUserId), new List<string> (permissions));
 		}
 
 		public void LogOut ()
 		{
-			AccessToken.CurrentAccessToken = null;
 		}
 	}
 }
@@ -179,14 +169,13 @@ namespace Xamarin.Facebook.Share.Model
 {
 	public class AppInviteContent : Java.Lang.Object
 	{
-		public string ApplinkUrl { get; private set; }
 		public string PreviewImageUrl { get; private set; }
 
 		public class Builder
 		{
 			readonly AppInviteContent _content = new AppInviteContent ();
 
-			public Builder SetApplinkUrl (string url) { _content.ApplinkUrl = url; return this; }
+			public Builder SetApplinkUrl (string url) { return this; }
 			public Builder SetPreviewImageUrl (string url) { _content.PreviewImageUrl = url; return this; }
 			public AppInviteContent Build () { return _content; }
 		}

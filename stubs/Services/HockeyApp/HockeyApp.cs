@@ -1,4 +1,4 @@
-// Stand-in for the HockeyApp crash and usage reporting SDK (HockeyApp.Android): keeps what it is registered with; sends nothing.
+// Stand-in for the HockeyApp crash and usage reporting SDK (HockeyApp.Android): takes the registrations; sends nothing.
 using Android.App;
 using Android.Content;
 
@@ -18,13 +18,8 @@ namespace HockeyApp.Android
 
 	public static class CrashManager
 	{
-		public static string AppIdentifier { get; private set; }
-		public static CrashManagerListener Listener { get; private set; }
-
 		public static void Register (Context context, string appIdentifier, CrashManagerListener listener)
 		{
-			AppIdentifier = appIdentifier;
-			Listener = listener;
 		}
 	}
 }
@@ -33,11 +28,8 @@ namespace HockeyApp.Android.Metrics
 {
 	public static class MetricsManager
 	{
-		public static string AppIdentifier { get; private set; }
-
 		public static void Register (Application application, string appIdentifier)
 		{
-			AppIdentifier = appIdentifier;
 		}
 	}
 }

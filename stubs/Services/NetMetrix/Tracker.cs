@@ -1,6 +1,4 @@
-// Stand-in for the NetMetrix audience tracker: records the page urls it is asked to track, sends nothing.
-using System.Collections.Generic;
-
+// Stand-in for the NetMetrix audience tracker: takes its settings and the page urls it is asked to track, sends nothing.
 namespace NetMetrix
 {
 	public class CookieStore
@@ -9,18 +7,16 @@ namespace NetMetrix
 
 	public class Tracker
 	{
-		public CookieStore CookieStore { get; set; }
-		public string Host { get; set; }
-		public string AppName { get; set; }
-		public string OperatingSystem { get; set; }
-		public string Version { get; set; }
-		public string Unit { get; set; }
-		public string UserAgent { get; set; }
-		public List<string> Tracked { get; } = new List<string> ();
+		public CookieStore CookieStore { set { } }
+		public string Host { set { } }
+		public string AppName { set { } }
+		public string OperatingSystem { set { } }
+		public string Version { set { } }
+		public string Unit { set { } }
+		public string UserAgent { set { } }
 
 		public void Track (string url)
 		{
-			Tracked.Add (url);
 		}
 	}
 }

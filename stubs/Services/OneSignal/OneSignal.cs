@@ -1,4 +1,4 @@
-// Stand-in for the OneSignal push SDK (Com.OneSignal): keeps the app id, settings, handlers and tags it is given; no push service.
+// Stand-in for the OneSignal push SDK (Com.OneSignal): keeps the handler of opened notifications for the host; no push service.
 using System.Collections.Generic;
 using Com.OneSignal.Abstractions;
 
@@ -34,24 +34,16 @@ namespace Com.OneSignal.Abstractions
 
 	public class OneSignalShared : IOneSignal
 	{
-		public string AppId { get; private set; }
-		public bool Initialized { get; private set; }
-		public OSInFocusDisplayOption InFocusDisplayType { get; private set; }
-		public Dictionary<string, bool> InitSettings { get; private set; }
-		/// <summary>The handlers the app gave; the host calls them to deliver a notification.</summary>
-		public NotificationReceived Received { get; private set; }
+		/// <summary>The handler the app gave; the host calls it to deliver a notification the user opens.</summary>
 		public NotificationOpened Opened { get; private set; }
-		public Dictionary<string, string> Tags { get; } = new Dictionary<string, string> ();
 
 		public Builder StartInit (string appId)
 		{
-			AppId = appId;
 			return new Builder (this);
 		}
 
 		public void SendTag (string key, string value)
 		{
-			Tags [key] = value;
 		}
 
 		public class Builder
@@ -65,13 +57,11 @@ namespace Com.OneSignal.Abstractions
 
 			public Builder InFocusDisplaying (OSInFocusDisplayOption display)
 			{
-				_owner.InFocusDisplayType = display;
 				return this;
 			}
 
 			public Builder HandleNotificationReceived (NotificationReceived handler)
 			{
-				_owner.Received = handler;
 				return this;
 			}
 
@@ -83,13 +73,11 @@ namespace Com.OneSignal.Abstractions
 
 			public Builder Settings (Dictionary<string, bool> settings)
 			{
-				_owner.InitSettings = settings;
 				return this;
 			}
 
 			public void EndInit ()
 			{
-				_owner.Initialized = true;
 			}
 		}
 	}
