@@ -75,12 +75,6 @@ namespace App.Tests
 			OnMain (app, () => { list.ScrollToPosition (list.ChildCount - 1); return Task.CompletedTask; });
 		}
 
-		static void Slide (HostSession app, int progress)
-		{
-			var bar = Platform.CurrentActivity.FindViewById<SeekBar> (App.Resource.Id.rangeSeekBar);
-			OnMain (app, () => { bar.Progress = progress; return Task.CompletedTask; });
-		}
-
 		string Screen (HostSession app)
 		{
 			var s = app.Run ("screen");
@@ -104,8 +98,8 @@ namespace App.Tests
 				if (q == null)
 					Assert.Equal ("", app.Run ("tap questionButton " + options [0]));
 				else if (q.Range != null) {
-					Slide (app, (int)Math.Round (((right ? q.Range.Correct.Value : q.Range.Start) - q.Range.Start) * 1000 / (q.Range.End - q.Range.Start)));
-					Assert.Equal ("", app.Run ("tap rangeConfirmButton"));
+					Assert.Equal ("", app.Run ("seek rangeSeekBar " + (int)Math.Round (((right ? q.Range.Correct.Value : q.Range.Start) - q.Range.Start) * 1000 / (q.Range.End - q.Range.Start)),
+						"tap rangeConfirmButton"));
 				} else if (q.Boolean != null)
 					Assert.Equal ("", app.Run ("tap questionButton " + options [q.Boolean.Correct == right ? 0 : 1]));
 				else
