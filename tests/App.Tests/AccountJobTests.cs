@@ -60,7 +60,7 @@ namespace App.Tests
 		{
 			Assert.Equal ("", app.Run ("tap homeProfileButton", "tap registration_login_button", "type usernameTextField " + username,
 				"type passwordTextField " + password, "tap loginButton"));
-			if (username == "anna")
+			if (Seeded (username).Language == "en")
 				Assert.Equal ("", app.Run ("back"));
 		}
 

@@ -178,20 +178,17 @@ namespace App.Tests
 				var screen = Screen (app);
 				Assert.StartsWith ("BattleSearchActivity\n", screen);
 				Assert.Contains ("sectionNameTextView TextView \"TOP PLAYERS\"", screen);
-				Assert.Equal ("", app.Run ("type BattleSearchTextView nobody"));
-				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
+				Assert.Equal ("", app.Run ("type BattleSearchTextView nobody", "key BattleSearchTextView"));
 				screen = Screen (app);
 				Assert.Contains ("sectionMessageTextView TextView \"NO PLAYERS FOUND\"", screen);
 				lock (Server.Store.Gate)
 					for (var i = 0; i < 12; i++)
 						Server.Store.Users.Add (new Server.User { Id = 100 + i, Username = "player" + i, Password = "player1234", IsValidMember = true });
-				Assert.Equal ("", app.Run ("type BattleSearchTextView player"));
-				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
+				Assert.Equal ("", app.Run ("type BattleSearchTextView player", "key BattleSearchTextView"));
 				Assert.Equal (10, Regex.Matches (Screen (app), "usernameView BaseTextView \"player").Count);
 				Scroll (app, App.Resource.Id.BattleSearchResultsView);
 				Assert.Equal (12, Regex.Matches (Screen (app), "usernameView BaseTextView \"player").Count);
-				Assert.Equal ("", app.Run ("type BattleSearchTextView ben"));
-				Assert.Equal ("", app.Run ("key BattleSearchTextView"));
+				Assert.Equal ("", app.Run ("type BattleSearchTextView ben", "key BattleSearchTextView"));
 				screen = Screen (app);
 				Assert.Contains ("usernameView BaseTextView \"ben\"", screen);
 				// Meanwhile ben challenges anna: the row's challenge fails, the search screen shows why, and the search offers to play.
