@@ -172,6 +172,7 @@ namespace App.Tests
 			Assert.StartsWith ("TopicActivity\n", screen);
 			Assert.Contains (Level (1, "3/4"), screen);
 			Until (app, () => Server.Store.Attempts.Count (a => a.User == Me.Id) == 2);
+			Assert.Equal (1, Server.Store.Attempts.Last (a => a.User == Me.Id).Correct);
 		});
 
 		[Fact]

@@ -510,13 +510,18 @@ namespace App.Core.ViewModel
 
         /// <summary>
         /// By default, leaving an unfinished quiz still ends it, which records and saves the
-        /// attempt but shows no results.
+        /// attempt but shows no results. A quiz that ends gets fresh questions, so the next round
+        /// starts without answers; a recreated activity keeps them.
         /// </summary>
         public void ResetQuiz(bool isEndingQuiz = true)
         {
             if (isEndingQuiz && !IsFinished)
             {
                 EndQuiz(false);
+            }
+            if (isEndingQuiz)
+            {
+                BuildQuestions();
             }
 
             Score = 0;
