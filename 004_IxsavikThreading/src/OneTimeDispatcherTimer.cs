@@ -16,8 +16,12 @@ namespace Ixsavik.Threading
             {
                 m_action = action;
                 TimerCallback callback = new TimerCallback(TimerCallback);
-                // A period of -1 makes the timer fire once and never repeat.
-                m_timer = new Timer(callback, null, millisec, -1);
+                // A period of -1 makes the timer fire once and never repeat. The lock holds back a
+                // callback that fires before the timer is stored.
+                lock (m_mutex)
+                {
+                    m_timer = new Timer(callback, null, millisec, -1);
+                }
             }
         }
 

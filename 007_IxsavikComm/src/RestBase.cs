@@ -95,6 +95,10 @@ namespace Ixsavik.Comm
                 catch (Exception e)
                 {
                     retryRequest = HandleException(e, numberOfAttempts);
+                    if (!retryRequest)
+                    {
+                        throw;
+                    }
                 }
             }
 
@@ -135,6 +139,10 @@ namespace Ixsavik.Comm
                 catch (Exception e)
                 {
                     retryRequest = HandleException(e, numberOfAttempts);
+                    if (!retryRequest)
+                    {
+                        throw;
+                    }
                 }
             }
 
@@ -185,11 +193,9 @@ namespace Ixsavik.Comm
 
                     retryRequest = false;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    // Response is null if Execute itself threw on the first attempt, which makes
-                    // this line throw a NullReferenceException instead of retrying.
-                    retryRequest = HandleException(response.ErrorException, numberOfAttempts);
+                    retryRequest = HandleException(e, numberOfAttempts);
                 }
             }
 
@@ -235,9 +241,9 @@ namespace Ixsavik.Comm
 
                     retryRequest = false;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    retryRequest = HandleException(response.ErrorException, numberOfAttempts);
+                    retryRequest = HandleException(e, numberOfAttempts);
                 }
             }
 
@@ -254,8 +260,8 @@ namespace Ixsavik.Comm
             if (e is WebException && ((WebException)e).Status == WebExceptionStatus.ReceiveFailure)
             {
                 Console.WriteLine("ReceiveFailure, retrying");
-                // With MAX_ATTEMPTS 3, attempts 1 and 2 retry and attempt 3 returns false, ending
-                // the loop with the response still null.
+                // With MAX_ATTEMPTS 3, attempts 1 and 2 retry and attempt 3 returns false: the async
+                // calls then rethrow it, the sync calls return the response that carries it.
                 return numberOfAttempts < MAX_ATTEMPTS;
             }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Android.OS;
 using Ixsavik.DataValidation;
 using Ixsavik.Threading;
@@ -56,9 +57,12 @@ namespace App.Tests
 			Assert.False (v.IsValid);
 			Looper.MainLooper.RunUntilIdle ();
 			Assert.True (v.IsValid);
+			var raised = new List<string> ();
+			v.PropertyChanged += (sender, e) => raised.Add (e.PropertyName);
 			rule.Pattern = SyntaxRule.LENGTH_6_TO_30;
 			Looper.MainLooper.RunUntilIdle ();
 			Assert.Equal (new [] { "length" }, v.ViolationsMessages);
+			Assert.Equal (new [] { "ViolationsMessages", "IsValid" }, raised);
 		}
 
 		[Fact]
