@@ -317,6 +317,7 @@ namespace App.Tests
 				var screen = Until (app, "BattleResultActivity");
 				Assert.Contains ("result_title BaseTextView \"LOST\"", screen);
 				Assert.Contains ("result_title_prefix2 BaseTextView \"Ben Keller\"", screen);
+				Assert.DoesNotContain ("progressBar", screen);
 				Assert.Equal ("", app.Run ("push battle_challenge"));
 				Until (app, "BattleHomeActivity");
 			}

@@ -397,6 +397,7 @@ namespace App.Fragments
         {
             System.Console.WriteLine("OnCancel");
 
+            _isInvitingFriends = false;
             _viewModelBase.IsBusy = false;
         }
 
@@ -418,6 +419,7 @@ namespace App.Fragments
                 });
             }
 
+            _isInvitingFriends = false;
             _viewModelBase.IsBusy = false;
         }
 
@@ -448,11 +450,10 @@ namespace App.Fragments
                         !loginResult.RecentlyGrantedPermissions.Contains("email") ||
                         !loginResult.RecentlyGrantedPermissions.Contains("user_friends"))
                     {
-                        // This return leaves IsBusy as it was, which may still be true from the
-                        // login click.
                         Log.Console("FacebookLogin", "Permissions wrong");
 
                         LoginManager.Instance.LogOut();
+                        _viewModelBase.IsBusy = false;
 
                         return;
                     }

@@ -148,7 +148,8 @@ namespace App.Fragments
             else
             {
                 // When a pause interrupts the intro, OnResume starts the quiz straight away, so
-                // the stats step is not shown.
+                // the stats step is not shown and counts as done.
+                _isCountdownAnimationDone = true;
                 _waitingToStartQuiz = true;
             }
 		}

@@ -415,9 +415,8 @@ namespace App.Fragments
 				item.Measure(0, 0);
 				totalHeight += item.MeasuredHeight;
 			}  
-			// With zero rows the divider term is negative, so the height is padding minus one
-			// divider height.
-			listView.LayoutParameters.Height = totalHeight + (listView.DividerHeight * (listView.Count - 1));
+			// With zero rows there is no divider, so the height is the padding alone.
+			listView.LayoutParameters.Height = totalHeight + (listView.DividerHeight * Math.Max(listView.Count - 1, 0));
 		}
 
 		protected override void HandleErrorButtonCancel()

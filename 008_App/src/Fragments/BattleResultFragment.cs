@@ -176,13 +176,14 @@ namespace App.Fragments
         void UpdateIsBusy()
         {
             // While the result view is Gone, the bare progress bar shows loading progress; once it
-            // is visible, the overlay layout is used.
+            // is visible, the overlay layout is used and the bare bar is hidden.
             if (_view.Visibility == ViewStates.Gone)
             {
                 _progressBar.Visibility = BattleResultViewModel.IsBusy ? ViewStates.Visible : ViewStates.Gone;
             }
             else
             {
+                _progressBar.Visibility = ViewStates.Gone;
                 _progressLayout.Visibility = BattleResultViewModel.IsBusy ? ViewStates.Visible : ViewStates.Gone;
             }
         }

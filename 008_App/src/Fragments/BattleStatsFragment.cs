@@ -66,6 +66,7 @@ namespace App.Fragments
 
 		ObjectAnimator _userLayoutAnim;
 		ObjectAnimator _oppLayoutAnim;
+		int _animationSequence;
 
 		protected override int LayoutResource
 		{
@@ -219,6 +220,7 @@ namespace App.Fragments
 
 		void PerformFirstAnimation()
 		{
+			_animationSequence++;
 			// Measured with unspecified specs so heights exist for the start and end positions
 			// before layout.
 			_userLayout.Measure(0, 0);
@@ -251,19 +253,26 @@ namespace App.Fragments
 		void HandleFirstAnimationDone(object sender, EventArgs e)
 		{
 			_battleStatsVsTextView.Visibility = ViewStates.Visible;
+			int sequence = _animationSequence;
 
 			ThreadPool.QueueUserWorkItem(_o =>
 			{
 				// Keeps the "vs" text up for ANIMATION_BREAK ms off the UI thread; skipped if the
-				// fragment is detached by then.
+				// fragment is detached or the sequence was started again by then.
 				Thread.Sleep(ANIMATION_BREAK);
-				if (Activity == null)
+				var activity = Activity;
+				if (activity == null)
 				{
 					return;
 				}
 
-				Activity.RunOnUiThread(() =>
+				activity.RunOnUiThread(() =>
 				{
+					if (!IsAdded || sequence != _animationSequence)
+					{
+						return;
+					}
+
 					_battleStatsVsTextView.Visibility = ViewStates.Invisible;
 					PerformSecondAnimation();
 				});

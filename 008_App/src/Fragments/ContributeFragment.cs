@@ -42,18 +42,23 @@ namespace App.Fragments
             }
             else
             {
-                _formFragment = (ContributeFormFragment) ChildFragmentManager.GetFragment(savedInstanceState, ContributeFragment.FORM_FRAGMENT_KEY);
+                // No form was saved once the confirmation had replaced it; a new form is shown then.
+                _formFragment = (ContributeFormFragment) ChildFragmentManager.GetFragment(savedInstanceState, ContributeFragment.FORM_FRAGMENT_KEY) ?? new ContributeFormFragment();
             }
         }
 
         /// <summary>
         /// Saves a reference to the form child so OnCreate can look it up again under
-        /// FORM_FRAGMENT_KEY.
+        /// FORM_FRAGMENT_KEY, while the form is still in the child manager.
         /// </summary>
         public override void OnSaveInstanceState(Bundle outState)
         {
             base.OnSaveInstanceState(outState);
-            ChildFragmentManager.PutFragment(outState, ContributeFragment.FORM_FRAGMENT_KEY, _formFragment);
+
+            if (_formFragment.IsAdded)
+            {
+                ChildFragmentManager.PutFragment(outState, ContributeFragment.FORM_FRAGMENT_KEY, _formFragment);
+            }
         }
 
         //Analytics

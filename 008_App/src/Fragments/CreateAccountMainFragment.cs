@@ -64,12 +64,16 @@ namespace App.Fragments
 
             var fragments = this.ChildFragmentManager.Fragments;
 
-            // Fragments can be null before any child transaction has run.
+            // Fragments can be null before any child transaction has run, and can hold a null
+            // entry where a step was replaced.
             if (fragments != null)
             {
                 foreach (Fragment fragment in fragments)
                 {
-                    fragment.OnActivityResult(requestCode, resultCode, data);
+                    if (fragment != null)
+                    {
+                        fragment.OnActivityResult(requestCode, resultCode, data);
+                    }
                 }
             }
         }

@@ -10,12 +10,15 @@ namespace App.Fragments
     /// </summary>
     public class DatePickerDialogFragment : DialogFragment
     {
+        private const string DATE_KEY = "date";
+
         private readonly Context _context;
         private DateTime _date;
         private readonly DatePickerDialog.IOnDateSetListener _listener;
 
         /// <summary>
-        /// With this constructor the context, date and listener are left unset.
+        /// The system rebuilds the dialog with this constructor; the date then comes from the
+        /// arguments, and the context and listener from the activity.
         /// </summary>
         public DatePickerDialogFragment() { }
 
@@ -24,13 +27,20 @@ namespace App.Fragments
             _context = context;
             _date = date;
             _listener = listener;
+            Arguments = new Bundle();
+            Arguments.PutLong(DATE_KEY, date.Ticks);
         }
 
         public override Dialog OnCreateDialog(Bundle savedState)
         {
+            if (Arguments != null)
+            {
+                _date = new DateTime(Arguments.GetLong(DATE_KEY));
+            }
+
             // DateTime months run from 1 to 12 and DatePickerDialog months from 0 to 11; for
             // example, March (3) is passed as 2.
-            return new DatePickerDialog(_context, _listener, _date.Year, _date.Month-1, _date.Day);
+            return new DatePickerDialog(_context ?? Activity, _listener ?? Activity as DatePickerDialog.IOnDateSetListener, _date.Year, _date.Month-1, _date.Day);
         }
     }
 }

@@ -59,8 +59,13 @@ namespace App.Fragments
             Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             Dialog.Window.SetWindowAnimations(Resource.Style.Dialog_Animetion);
 
-            // A new child is added every time OnStart runs, so going back to the dialog adds
-            // another child to the same container.
+            // The child is added on the first start only, so going back to the dialog keeps the
+            // one child in the container.
+            if (ChildFragmentManager.FindFragmentById(Resource.Id.include_further_info_dialog) != null)
+            {
+                return;
+            }
+
             var furtherInfoFragment = FurtherInfoFragment.NewInstance();
 
             var childManager = ChildFragmentManager.BeginTransaction();

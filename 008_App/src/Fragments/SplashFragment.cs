@@ -81,6 +81,8 @@ namespace App.Fragments
             base.HandleViewModelPropertyChanged(sender, e);
             if (e.PropertyName == "IsReady")
                 UpdateIsReady();
+            else if (e.PropertyName == "IsBusy")
+                UpdateIsBusy();
         }
 
         /// <summary>

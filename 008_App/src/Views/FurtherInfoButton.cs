@@ -84,8 +84,8 @@ namespace App.Views
 
 		private int GetPxSizeForDp (int dpSize) 
 		{
-			float scale = Resources.DisplayMetrics.ScaledDensity;
-			// Uses scaled density and rounds to nearest, e.g. 15dp at 2.5 gives 37.5 + 0.5 = 38px.
+			float scale = Resources.DisplayMetrics.Density;
+			// Uses the screen density and rounds to nearest, e.g. 15dp at 2.5 gives 37.5 + 0.5 = 38px.
 			return (int) (dpSize * scale + 0.5f);
 		}
 	}

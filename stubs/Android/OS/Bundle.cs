@@ -31,12 +31,14 @@ namespace Android.OS
 		public void PutString (string key, string value) { Put (key, value); }
 		public void PutInt (string key, int value) { Put (key, value); }
 		public void PutBoolean (string key, bool value) { Put (key, value); }
+		public void PutLong (string key, long value) { Put (key, value); }
 		public string GetString (string key) { return Get<string> (key, null); }
 		public string GetString (string key, string defaultValue) { return Get (key, defaultValue); }
 		public int GetInt (string key) { return Get (key, 0); }
 		public int GetInt (string key, int defaultValue) { return Get (key, defaultValue); }
 		public bool GetBoolean (string key) { return Get (key, false); }
 		public bool GetBoolean (string key, bool defaultValue) { return Get (key, defaultValue); }
+		public long GetLong (string key) { return Get (key, 0L); }
 
 		public override string ToString ()
 		{

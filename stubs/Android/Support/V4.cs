@@ -32,6 +32,7 @@ namespace Android.Support.V4.App
 		internal string FragmentTag;
 
 		public FragmentActivity Activity { get { return Manager?.Host; } }
+		public bool IsAdded { get { return Manager != null; } }
 		public Context Context { get { return Activity; } }
 		public Resources Resources { get { return (Activity ?? throw new InvalidOperationException ("Fragment " + this + " not attached to Activity")).Resources; } }
 		public Bundle Arguments { get; set; }
