@@ -191,6 +191,9 @@ namespace App.Tests
 				Assert.Equal ("", app.Run ("type BattleSearchTextView ben", "key BattleSearchTextView"));
 				screen = Screen (app);
 				Assert.Contains ("usernameView BaseTextView \"ben\"", screen);
+				// Player and header rows keep their layout's width: they fill the list.
+				var rows = Platform.CurrentActivity.FindViewById<Android.Support.V7.Widget.RecyclerView> (App.Resource.Id.BattleSearchResultsView);
+				Assert.All (Enumerable.Range (0, rows.ChildCount), i => Assert.Equal (Android.Views.ViewGroup.LayoutParams.MatchParent, rows.GetChildAt (i).LayoutParameters.Width));
 				// Meanwhile ben challenges anna: the row's challenge fails, the search screen shows why, and the search offers to play.
 				Assert.True ((await (await As ("ben")).PostAsJsonAsync ("api/v1/battles/", new { opponent = "anna" })).IsSuccessStatusCode);
 				Assert.Equal ("", app.Run ("tap rowActionButton CHALLENGE"));
@@ -311,6 +314,7 @@ namespace App.Tests
 		[Fact]
 		public Task J26_ANotificationOpensTheBattleHomeOrTheResult () => HostSession.WithServer (async () => {
 			var id = await Finished ("ben", "anna");
+			var won = await Finished ("anna", "carla");
 			using (var app = Battle ("anna", "anna1234")) {
 				Assert.Equal ("", app.Run ("back"));
 				Assert.Equal ("", app.Run ("push battle_result " + id + " Ben Keller"));
@@ -318,6 +322,11 @@ namespace App.Tests
 				Assert.Contains ("result_title BaseTextView \"LOST\"", screen);
 				Assert.Contains ("result_title_prefix2 BaseTextView \"Ben Keller\"", screen);
 				Assert.DoesNotContain ("progressBar", screen);
+				// The next result's notification, opened while the result screen is on top, shows that result.
+				Assert.Equal ("", app.Run ("push battle_result " + won + " Carla Rossi"));
+				screen = Until (app, "BattleResultActivity");
+				Assert.Contains ("result_title BaseTextView \"WON!\"", screen);
+				Assert.Contains ("result_title_prefix2 BaseTextView \"Carla Rossi\"", screen);
 				Assert.Equal ("", app.Run ("push battle_challenge"));
 				Until (app, "BattleHomeActivity");
 			}

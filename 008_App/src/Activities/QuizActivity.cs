@@ -450,9 +450,11 @@ namespace App.Activities
 		private void HandleQuizAborted(object sender, EventArgs e)
 		{
 			Intent intent = new Intent(this, typeof(TopicActivity));
-			// ClearTop returns to the existing topic screen and removes this quiz from above it.
+			// ClearTop returns to the existing topic screen; the single-instance quiz lives in its
+			// own task, out of ClearTop's reach, so it finishes itself.
 			intent.AddFlags(ActivityFlags.ClearTop);
 			StartActivity(intent);
+			Finish();
 		}
 
 		protected override int LayoutResource

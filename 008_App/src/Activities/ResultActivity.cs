@@ -169,11 +169,11 @@ namespace App.Activities
 				int y = (int)ev.GetY();
 
 				int[] evalutateStarsInWindow = _quizEvaluateView.GetEvaluateStarsViewLocationInWindow();
+				View evaluateStarsView = _quizEvaluateView.FindViewById<View>(Resource.Id.QuizResultEvaluate_rating);
 				int evalutateStarsViewStartX = evalutateStarsInWindow[0];
-				// Uses the whole evaluate view's width and height from the stars' window position.
-				int evalutateStarsViewEndX = evalutateStarsInWindow[0] + _quizEvaluateView.Width;
+				int evalutateStarsViewEndX = evalutateStarsInWindow[0] + evaluateStarsView.Width;
 				int evalutateStarsViewStartY = evalutateStarsInWindow[1];
-				int evalutateStarsViewEndY = evalutateStarsInWindow[1] + _quizEvaluateView.Height;
+				int evalutateStarsViewEndY = evalutateStarsInWindow[1] + evaluateStarsView.Height;
 
 				if (x > evalutateStarsViewStartX && x < evalutateStarsViewEndX && y > evalutateStarsViewStartY && y < evalutateStarsViewEndY)
 				{
@@ -311,7 +311,7 @@ namespace App.Activities
 			// layout has not been laid out yet; the share handler logs it.
 			Bitmap image = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
 			Canvas canvas = new Canvas(image);
-			layout.Layout(layout.Left, layout.Top, layout.Right, layout.Bottom);
+			layout.Layout(0, 0, width, height);
 			layout.Draw(canvas);
 
 			return image;

@@ -88,16 +88,21 @@ namespace App.Adapters
 			{
 				cancelBattleView.Text = battleChallenge.CancelButtonValue;
 				cancelBattleView.SetColors(BaseStyles);
-				// Each call adds another handler to the same button and none is removed, so a
-				// recycled row can fire several handlers for earlier challenges.
-				cancelBattleView.Click += (sender, e) =>
+				// The handler is added once per button and reads the row's position from the tag,
+				// so a recycled row cancels only the challenge it shows.
+				if (cancelBattleView.Tag == null)
 				{
-					// CanPerformBattle is read at click time, not at bind time, so toggling it
-					// later takes effect without rebinding rows.
-					if (CanPerformBattle) {
-						battleChallenge.CancelBattle(battleChallenge.BattleId);
-					}
-				};
+					cancelBattleView.Click += (sender, e) =>
+					{
+						var challenge = BattleOpenChallenges[(int)cancelBattleView.Tag];
+						// CanPerformBattle is read at click time, not at bind time, so toggling it
+						// later takes effect without rebinding rows.
+						if (CanPerformBattle) {
+							challenge.CancelBattle(challenge.BattleId);
+						}
+					};
+				}
+				cancelBattleView.Tag = position;
 				cancelBattleView.Visibility = ViewStates.Visible;
 			}
 			else
@@ -114,12 +119,17 @@ namespace App.Adapters
 			{
 				confirmBattleView.Text = TogetherStrings.Localize("BattleButtonPlay");
 				confirmBattleView.SetColors(BaseStyles);
-				confirmBattleView.Click += (sender, e) =>
+				if (confirmBattleView.Tag == null)
 				{
-					if (CanPerformBattle) {
-						battleChallenge.NavigateToBattle(battleChallenge.BattleId);
-					}
-				};
+					confirmBattleView.Click += (sender, e) =>
+					{
+						var challenge = BattleOpenChallenges[(int)confirmBattleView.Tag];
+						if (CanPerformBattle) {
+							challenge.NavigateToBattle(challenge.BattleId);
+						}
+					};
+				}
+				confirmBattleView.Tag = position;
 				confirmBattleView.Visibility = ViewStates.Visible;
 			}
 			else
@@ -127,8 +137,8 @@ namespace App.Adapters
 				confirmBattleView.Visibility = ViewStates.Gone;
 			}
 
-			// The start margin is applied only when both buttons show; it is never reset, so a
-			// recycled row keeps the margin after the cancel button is hidden.
+			// The start margin is applied only when both buttons show, and reset otherwise, so a
+			// recycled row drops the margin once the cancel button is hidden.
 			if(battleChallenge.CanCancelBattle && !battleChallenge.IsCurrentPlayerChallenger)
 			{
                 var marginEnd = (int)view.Resources.GetDimension (Resource.Dimension.SpaceTiny);
@@ -136,6 +146,12 @@ namespace App.Adapters
 				// and the next line throws.
 				var buttonParams = confirmBattleView.LayoutParameters as LinearLayout.LayoutParams;
 				buttonParams.MarginStart = marginEnd;
+				confirmBattleView.LayoutParameters = buttonParams;
+			}
+			else
+			{
+				var buttonParams = confirmBattleView.LayoutParameters as LinearLayout.LayoutParams;
+				buttonParams.MarginStart = 0;
 				confirmBattleView.LayoutParameters = buttonParams;
 			}
 

@@ -347,12 +347,11 @@ namespace App.Adapters
 			switch (viewType)
 			{
 				case TYPE_PLAYER:
-					// With a null root the layout's own parent layout parameters are not applied.
-					View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.cell_battle_player, null);
+					View view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.cell_battle_player, parent, false);
 					return new BattlePlayerViewHolder(view, _styles);
 
 				case TYPE_SECTION_HEADER:
-					View sectionHeaderView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.cell_section_header_battle, null);
+					View sectionHeaderView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.cell_section_header_battle, parent, false);
 					return new BattleSectionHeaderViewHolder(sectionHeaderView);
 
 				default:

@@ -113,9 +113,9 @@ namespace App.Adapters
                 answersCountTextView.Text = viewModel.CurrentAnswerRatio;
                 view.SetBackgroundColor(_styles.ColorBackgroundLayer.GetValue());
 
-                // A fresh drawable per bind, so recoloring one item's layer does not change the
-                // others.
-                var drawable = (LayerDrawable)ContextCompat.GetDrawable(view.Context, Resource.Drawable.button_level);
+                // Drawables from one resource share their state, so the drawable is mutated before
+                // recoloring, or one item's layer colour would change the others.
+                var drawable = (LayerDrawable)ContextCompat.GetDrawable(view.Context, Resource.Drawable.button_level).Mutate();
                 var shapeDrawable = (GradientDrawable)drawable.FindDrawableByLayerId(Resource.Id.LevelItemView_background);
                 background.Background = drawable;
 
@@ -138,6 +138,7 @@ namespace App.Adapters
                 // Margins are reset on each bind because holders are reused; only the first item
                 // gets the wider start margin and the last the wider end margin.
                 layoutParams.MarginStart = _horizontalMargin;
+                layoutParams.MarginEnd = 0;
                 if (position == 0)
                 {
                     layoutParams.MarginStart = _edgeHorizontalMargin;

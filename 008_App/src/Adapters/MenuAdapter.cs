@@ -26,9 +26,15 @@ namespace App.Adapters
             _context = context;
             _items = items;
 
-            // Subscribes to a static event, so the adapter stays referenced while the event holds
-            // it.
+            // Subscribes to a static event, so the adapter stays referenced until Dispose
+            // unsubscribes it.
             User.UserChanged += User_UserChanged;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            User.UserChanged -= User_UserChanged;
+            base.Dispose(disposing);
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -38,8 +44,8 @@ namespace App.Adapters
                 return null;
             }
 
-            // Picks a layout by position; a recycled convertView is reused regardless of which
-            // layout it came from.
+            // Picks a layout by position; GetItemViewType gives each layout its own type, so a
+            // recycled convertView always comes from the same layout.
             var currentView = 
                 (position == 4) ? // Logout item
                 convertView ?? _context.LayoutInflater.Inflate(Resource.Layout.MenuItemView, parent, false) :
@@ -125,5 +131,7 @@ namespace App.Adapters
 
         public override Java.Lang.Object GetItem(int position) { return position; }
         public override long GetItemId(int position) { return position; }
+        public override int GetItemViewType(int position) { return (position == 4) ? 0 : (position == 3) ? 1 : 2; }
+        public override int ViewTypeCount { get { return 3; } }
     }
 }

@@ -60,8 +60,6 @@ namespace App.Adapters
             {
                 if (position == _topRanks.Count)
                 {
-                    // A recycled convertView here can be a rank row with none of these ids, so the
-                    // lookups below can return null.
                     var view = convertView ?? _context.LayoutInflater.Inflate(Resource.Layout.RankingsHeaderView, parent, false);
                     var circleDrawable = (GradientDrawable)_context.Resources.GetDrawable(Resource.Drawable.round);
                     circleDrawable.SetColor(_styles.ColorText.GetValue().ToArgb());
@@ -154,9 +152,10 @@ namespace App.Adapters
 
         public override Java.Lang.Object GetItem(int position) { return position; }
         /// <summary>
-        /// One type per row, matching GetView, which returns header and rank rows from the same
-        /// recycle pool.
+        /// One type per row, so a recycled view only comes back to its own row and a header view
+        /// never reaches a rank row or the reverse.
         /// </summary>
+        public override int GetItemViewType(int position) { return position; }
         public override int ViewTypeCount
         {
             get

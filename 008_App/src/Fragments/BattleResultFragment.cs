@@ -321,8 +321,9 @@ namespace App.Fragments
         
             Bitmap image = Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
             var canvas = new Canvas(image);
-            // Layout is called after Measure with the layout's current bounds before Draw.
-            layout.Layout(layout.Left, layout.Top, layout.Right, layout.Bottom);
+            // Layout is called after Measure with the measured size before Draw; the detached
+            // layout's own bounds are still zero.
+            layout.Layout(0, 0, width, height);
             layout.Draw(canvas);
 
             return image;

@@ -28,6 +28,8 @@ namespace App.Views
 		public BarItem(Context context) : base(context)
 		{
 			Initialize();
+			// Created in code, the view is not inflated, so OnFinishInflate is called here.
+			OnFinishInflate();
 		}
 
 		public BarItem(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -38,12 +40,13 @@ namespace App.Views
 		public BarItem(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
 		{
 			Initialize();
+			OnFinishInflate();
 		}
 		
 		private void Initialize()
 		{
 			// The layout is inflated into this view itself, so the child lookups in
-			// OnFinishInflate find its children.
+			// OnFinishInflate find its children; inflating into it does not call that method.
 			Inflate(Context, Resource.Layout.bar_item, this);
 		}
 

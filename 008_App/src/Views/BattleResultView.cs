@@ -119,6 +119,10 @@ namespace App.Views
 
 			_resultTextWaiting = FindViewById<BaseTextView>(Resource.Id.result_text_waiting);
 
+			// Set only after every child has been looked up, so InitBaseStyles and ViewModelToView
+			// never touch a field that is still null, and before they are called, so they apply.
+			_layoutInflated = true;
+
 			if (_baseStyles != null) {
 				InitBaseStyles();
 			}
@@ -126,10 +130,6 @@ namespace App.Views
 			if (_battleResultViewModel != null) {
 				ViewModelToView();
 			}
-
-			// Set only after every child has been looked up, so InitBaseStyles and ViewModelToView
-			// never touch a field that is still null.
-			_layoutInflated = true;
 		}
 
 		public BaseStyles BaseStyles {
@@ -140,6 +140,7 @@ namespace App.Views
 				_baseStyles = value;
 				if (_baseStyles != null) {
 					InitBaseStyles();
+					ViewModelToView();
 				}
 			}
 		}
@@ -210,11 +211,11 @@ namespace App.Views
 		}
 
 		/// <summary>
-		/// Renders only when the layout is inflated and both the view model and its Model exist.
-		/// Otherwise it returns and leaves the view unchanged.
+		/// Renders only when the layout is inflated, the styles are set and both the view model and
+		/// its Model exist. Otherwise it returns and leaves the view unchanged.
 		/// </summary>
 		public void ViewModelToView() {
-			if (!_layoutInflated || _battleResultViewModel == null || _battleResultViewModel.Model == null) {
+			if (!_layoutInflated || _baseStyles == null || _battleResultViewModel == null || _battleResultViewModel.Model == null) {
 				return;
 			}
 

@@ -54,6 +54,8 @@ namespace App.Views
         public QuizEvaluateView(Context context) : base(context)
         {
             Initialize();
+            // Created in code, the view is not inflated, so OnFinishInflate is called here.
+            OnFinishInflate();
         }
 
         public QuizEvaluateView(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -64,6 +66,7 @@ namespace App.Views
         public QuizEvaluateView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
         {
             Initialize();
+            OnFinishInflate();
         }
 
         private void Initialize()

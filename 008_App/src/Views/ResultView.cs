@@ -70,6 +70,9 @@ namespace App.Views
 
 			_circle.SetValue(0, false);
 
+			// Set before the deferred calls below, which return early while it is false.
+			_layoutInflated = true;
+
 			if (_baseStyles != null)
 			{
 				InitBaseStyles();
@@ -79,8 +82,6 @@ namespace App.Views
 				ViewModelToView();
 
 			}
-
-			_layoutInflated = true;
 		}
 
 		public BaseStyles BaseStyles

@@ -12,6 +12,9 @@ namespace Android.Graphics.Drawables
 		public int Alpha { get; set; } = 255;
 		public int ResourceId { get; internal set; }
 
+		// Each drawable the stand-in loads has a state of its own, so there is no shared state to copy.
+		public Drawable Mutate () { return this; }
+
 		internal static Drawable Load (int id)
 		{
 			var (_, name) = Platform.ResourceEntry (id);

@@ -25,7 +25,9 @@ namespace Java.Lang
 			return Boxed != null ? Boxed.ToString () : base.ToString ();
 		}
 
-		public void Dispose () { }
+		public void Dispose () { Dispose (true); }
+
+		protected virtual void Dispose (bool disposing) { }
 	}
 
 	public class Class : Object
