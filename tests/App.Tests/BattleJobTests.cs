@@ -194,6 +194,18 @@ namespace App.Tests
 				// Player and header rows keep their layout's width: they fill the list.
 				var rows = Platform.CurrentActivity.FindViewById<Android.Support.V7.Widget.RecyclerView> (App.Resource.Id.BattleSearchResultsView);
 				Assert.All (Enumerable.Range (0, rows.ChildCount), i => Assert.Equal (Android.Views.ViewGroup.LayoutParams.MatchParent, rows.GetChildAt (i).LayoutParameters.Width));
+				// A new query sent while the last one still loads lists its own players only.
+				var field = Platform.CurrentActivity.FindViewById<EditText> (App.Resource.Id.BattleSearchTextView);
+				OnMain (app, () => {
+					foreach (var query in new [] { "player", "ben" }) {
+						field.Text = query;
+						field.OnEditorAction (field.ImeOptions);
+					}
+					return Task.CompletedTask;
+				});
+				screen = Screen (app);
+				Assert.Contains ("usernameView BaseTextView \"ben\"", screen);
+				Assert.DoesNotContain ("usernameView BaseTextView \"player", screen);
 				// Meanwhile ben challenges anna: the row's challenge fails, the search screen shows why, and the search offers to play.
 				Assert.True ((await (await As ("ben")).PostAsJsonAsync ("api/v1/battles/", new { opponent = "anna" })).IsSuccessStatusCode);
 				Assert.Equal ("", app.Run ("tap rowActionButton CHALLENGE"));
@@ -394,6 +406,11 @@ namespace App.Tests
 				var answer = duel.CurrentQuestion.CreateBattleAnswer ();
 				Assert.True (answer.IsCorrect);
 				Assert.Equal (52, answer.score);
+				// Paused and resumed while the next question waits: the answer counts once, and the waiting load alone moves on.
+				duel.PauseQuiz ();
+				Assert.Equal ((52, 1, 57, 1), (duel.Score, duel.CorrectQuestionCount, duel.OpponentScore, duel.OpponentCorrectQuestionCount));
+				duel.ResumeQuiz ();
+				Assert.Equal (0, duel.CurrentQuestionIndex);
 				duel.PauseQuiz ();
 			}
 		}

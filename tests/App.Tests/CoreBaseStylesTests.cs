@@ -26,6 +26,7 @@ namespace App.Tests
 			Assert.Equal (new [] { ColorName.Beige, ColorName.Green, ColorName.Yellow }, new [] { s.PrimaryName, s.SecondaryName, s.TertiaryName });
 			Assert.Equal ("74,74,74", Rgb (s.ColorText));
 			Assert.True (s.IsTertiaryButtonDarkText ());
+			Assert.True (s.IsDarkText ());
 		}
 
 		[Fact]

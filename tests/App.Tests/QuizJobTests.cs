@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Runtime;
@@ -221,6 +222,16 @@ namespace App.Tests
 				}
 				Assert.Equal (9f, r.CreateAnswer ().answer_range);
 				Assert.Throws<Exception> (() => r.SetAnswer (true));
+				// A culture that writes "5,25" still rounds to the correct value's two decimals.
+				var culture = CultureInfo.CurrentCulture;
+				CultureInfo.CurrentCulture = new CultureInfo ("de-DE");
+				try {
+					var german = new QuestionViewModel (Range ());
+					german.SetAnswer (4.499f);
+					Assert.True (german.AnswerIsCorrect);
+				} finally {
+					CultureInfo.CurrentCulture = culture;
+				}
 
 				var opinion = new QuestionViewModel (new Question { Id = 4, QuestionType = "opinion", Options = new List<Option> { new Option { Id = 41, Name = "yes" } } });
 				opinion.Model.Augment ();
@@ -290,6 +301,24 @@ namespace App.Tests
 				Assert.Equal (55, Ixsavik.Config.Instance<App.Core.Config.IConfigQuiz> ().SuccessBound);
 				Assert.Equal ((3, 5, true), (level.Achievement.Attempts, level.Achievement.MaxCorrectAnswers, level.Achievement.Achieved));
 				Assert.Equal ("5/9", new Quiz (level).CurrentAnswerRatio);
+			}
+		}
+
+		[Fact]
+		public void AQuizPausedWhileItsNextQuestionLoadsGoesOnAfterTheResume ()
+		{
+			using (new CoreScope ()) {
+				var quiz = new Quiz (new Level { Id = 7, Questions = new List<Question> { Boolean (true), Boolean (false) } });
+				quiz.StartQuiz ();
+				quiz.CurrentQuestion.SetAnswer (true);
+				quiz.ShowFurtherInfoOrNextQuestion ();
+				quiz.ShowNextQuestionFromFurtherInfo ();
+				quiz.IsPaused = true;
+				Android.OS.Looper.MainLooper.RunUntilIdle ();
+				quiz.IsPaused = false;
+				quiz.ShowNextQuestionFromFurtherInfo ();
+				Android.OS.Looper.MainLooper.RunUntilIdle ();
+				Assert.Equal (1, quiz.CurrentQuestionIndex);
 			}
 		}
 	}

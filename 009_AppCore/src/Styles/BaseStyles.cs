@@ -595,12 +595,12 @@ namespace App.Core.Styles
         }
 
         /// <summary>
-        /// Only Yellow counts here, although Beige also gives GreyDark text through
-        /// ConstrastPrimary; callers that depend on this should check which answer they expect.
+        /// Beige and Yellow both report true here, matching the GreyDark contrast colour of those
+        /// two schemas.
         /// </summary>
         public bool IsDarkText()
         {
-            return PrimaryName == ColorName.Yellow;
+            return PrimaryName == ColorName.Yellow || PrimaryName == ColorName.Beige;
         }
 
         /// <summary>

@@ -53,8 +53,8 @@ namespace App.Core.Styles
             Expose1 = new Color(236, 211, 178);
             Expose2 = new Color(246, 228, 203);
 
-            // Beige is light, so its text uses GreyDark instead of White; IsButtonDarkText depends
-            // on this.
+            // Beige is light, so its text uses GreyDark instead of White; IsDarkText and
+            // IsButtonDarkText depend on this.
             ConstrastPrimary = BaseStyles.GreyDark;
         }
     }

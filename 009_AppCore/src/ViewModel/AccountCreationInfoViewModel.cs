@@ -64,10 +64,9 @@ namespace App.Core.ViewModel
             _usernameValidator.Input = string.Empty;
 
             _emailValidator = new SyntaxValidator();
-            // The e-mail pattern has \b word boundaries and no ^ or $ anchors. It matches an
-            // address anywhere in the input and only checks that it ends in a 2 to 4 letter
-            // suffix.
-            _emailValidator.AddRule(new SyntaxRule("\\b[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\\.[A-Za-z]{2,4}\\b", TogetherStrings.Localize("ErrorBadEmailSyntax")));
+            // The e-mail pattern is anchored, so the whole input must be one address ending in a
+            // suffix of two or more letters.
+            _emailValidator.AddRule(new SyntaxRule("^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\\.[A-Za-z]{2,}$", TogetherStrings.Localize("ErrorBadEmailSyntax")));
             _emailValidator.Input = string.Empty;
 
             _passwordValidator = new PasswordValidator(TogetherStrings.Localize("ErrorWrongPassword"));

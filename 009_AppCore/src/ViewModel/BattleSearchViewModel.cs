@@ -176,7 +176,15 @@ namespace App.Core.ViewModel
 				IsReady = false;
 				IsBusy = true;
 
-				var uimodel = await Comm.Api.Instance.SearchBattlePlayer (_searchState.Query, _configSearch.PageSize.ToString(), _searchState.Offset.ToString());
+				var searchState = _searchState;
+				var uimodel = await Comm.Api.Instance.SearchBattlePlayer (searchState.Query, _configSearch.PageSize.ToString(), searchState.Offset.ToString());
+				// A page of a query that was replaced meanwhile is dropped, and the new query, which
+				// was refused while this one was busy, is asked for now.
+				if (searchState != _searchState) {
+					IsBusy = false;
+					await SearchPlayers ();
+					return;
+				}
 				// Each call fetches the next page from the current offset and appends it to the
 				// rows already shown.
 				BattlePlayers = computeResult (uimodel);

@@ -385,6 +385,7 @@ namespace App.Core.ViewModel
             {
                 RetryCommand = ShowResultCommand;
                 HandleException(ex);
+                IsBusy = false;
             }
         }
 
@@ -461,11 +462,11 @@ namespace App.Core.ViewModel
 
         protected void InvokeNextQuestionLoad()
         {
+            _loadingNextQuestion = false;
             if (IsPaused)
             {
                 return;
             }
-            _loadingNextQuestion = false;
 
             // current question is quiz type and there are still more questions: add opinion question
             if (_currentQuestionIndex == Questions.Count - 1
@@ -502,23 +503,32 @@ namespace App.Core.ViewModel
 
         /// <summary>
         /// Pausing ends the current question at once, with the current countdown as its answer
-        /// score.
+        /// score. A question already answered and waiting for the next one is not ended again.
         /// </summary>
         public void PauseQuiz()
         {
             if (IsRunning && !IsFinished)
             {
                 IsPaused = true;
-                NextQuestion();
+                if (!_loadingNextQuestion)
+                {
+                    NextQuestion();
+                }
             }
         }
 
+        /// <summary>
+        /// A load still waiting for its delay shows the next question itself.
+        /// </summary>
         public void ResumeQuiz()
         {
             if (IsPaused)
             {
                 IsPaused = false;
-                InvokeNextQuestionLoad();
+                if (!_loadingNextQuestion)
+                {
+                    InvokeNextQuestionLoad();
+                }
             }
         }
 

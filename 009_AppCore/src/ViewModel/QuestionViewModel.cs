@@ -203,7 +203,7 @@ namespace App.Core.ViewModel
         /// <summary>
         /// The number of decimals comes from the correct value's default string form and is cached
         /// per question. For example, 3.25 gives 2 decimals and 1.5 rounded becomes 2 with
-        /// AwayFromZero. A culture using "," as the decimal separator would give 0 decimals.
+        /// AwayFromZero. The value is written with the invariant culture, whose separator is ".".
         /// </summary>
         public float RangeRound(float value)
         {
@@ -212,7 +212,7 @@ namespace App.Core.ViewModel
                 _roundToDecimals = 0;
                 if (Model.Range.Correct != null)
                 {
-                    String correct = Model.Range.Correct.Value.ToString();
+                    String correct = Model.Range.Correct.Value.ToString(CultureInfo.InvariantCulture);
                     if (correct.IndexOf(".", StringComparison.Ordinal) > -1)
                     {
                         _roundToDecimals = correct.Substring(correct.IndexOf(".", StringComparison.Ordinal) + 1).Length;

@@ -477,17 +477,17 @@ namespace App.Core.ViewModel
         }
 
         /// <summary>
-        /// While paused, this returns before clearing the flag, so ShowNextQuestion stays blocked
-        /// until something else clears it.
+        /// While paused, this clears the flag and returns, so ShowNextQuestion can ask for the
+        /// next question again.
         /// </summary>
         protected void InvokeNextQuestionLoad()
         {
+            _loadingNextQuestion = false;
             if (IsPaused)
             {
                 return;
             }
 
-            _loadingNextQuestion = false;
             // When the last scored question is done, the first unanswered opinion question is
             // appended once. It is marked answered right away, so the next quiz gets the following
             // one.
