@@ -12,8 +12,9 @@ namespace Ixsavik.DataValidation
     /// <summary>
     /// A pattern to validate email
     /// Eg. user@domain.com 
+    /// Anchored, so the whole input must be one address ending in a suffix of two or more letters.
     /// </summary>
-    public const string EMAIL_PATTERN_NAMEATSUBDOMAINDOTDOMAIN = @"\b[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[A-Za-z]{2,4}\b";
+    public const string EMAIL_PATTERN_NAMEATSUBDOMAINDOTDOMAIN = @"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[A-Za-z]{2,}$";
 
     /// <summary>
     /// A pattern to only check if the string is not empty.

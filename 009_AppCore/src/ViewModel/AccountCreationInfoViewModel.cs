@@ -64,9 +64,7 @@ namespace App.Core.ViewModel
             _usernameValidator.Input = string.Empty;
 
             _emailValidator = new SyntaxValidator();
-            // The e-mail pattern is anchored, so the whole input must be one address ending in a
-            // suffix of two or more letters.
-            _emailValidator.AddRule(new SyntaxRule("^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\\.[A-Za-z]{2,}$", TogetherStrings.Localize("ErrorBadEmailSyntax")));
+            _emailValidator.AddRule(new SyntaxRule(SyntaxRule.EMAIL_PATTERN_NAMEATSUBDOMAINDOTDOMAIN, TogetherStrings.Localize("ErrorBadEmailSyntax")));
             _emailValidator.Input = string.Empty;
 
             _passwordValidator = new PasswordValidator(TogetherStrings.Localize("ErrorWrongPassword"));

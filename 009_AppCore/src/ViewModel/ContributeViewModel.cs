@@ -81,7 +81,7 @@ namespace App.Core.ViewModel
 			QuestionNameValidator.Input = string.Empty;
 
 			EmailAddressValidator = new SyntaxValidator();
-			EmailAddressValidator.AddRule(new SyntaxRule(@"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[A-Za-z]{2,}$", TogetherStrings.Localize("ErrorBadEmailSyntax")));
+			EmailAddressValidator.AddRule(new SyntaxRule(SyntaxRule.EMAIL_PATTERN_NAMEATSUBDOMAINDOTDOMAIN, TogetherStrings.Localize("ErrorBadEmailSyntax")));
 			// E-mail is optional; only a non-empty address must match the pattern.
 			EmailAddressValidator.CanBeEmpty = true;
 			EmailAddressValidator.Input = string.Empty;
