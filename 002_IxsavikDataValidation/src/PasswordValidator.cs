@@ -48,7 +48,7 @@ namespace Ixsavik.DataValidation
     {
             // Registered through AddRule, so the length rule is evaluated once at construction
             // while Input is still null.
-            AddRule(new SyntaxRule("^.{6,30}$", tooShortErrorString));
+            AddRule(new SyntaxRule(SyntaxRule.LENGTH_6_TO_30, tooShortErrorString));
     }
     #endregion
 
