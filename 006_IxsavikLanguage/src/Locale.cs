@@ -78,10 +78,9 @@ namespace Ixsavik.Language
         /// </summary>
         protected void SetDeviceLanguage()
         {        
-            var deviceLanguage = _defaultLanguage;
             // Only the first two characters are compared, e.g. "en_US" becomes "en-US" and then
             // "en", so only two-letter allowed entries can match.
-            deviceLanguage = Java.Util.Locale.Default.ToString().Replace("_", "-");
+            var deviceLanguage = Java.Util.Locale.Default.ToString().Replace("_", "-");
             if (deviceLanguage.Length > 2)
                 deviceLanguage = deviceLanguage.Remove(2);
 
