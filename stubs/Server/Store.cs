@@ -148,7 +148,7 @@ namespace Server
 
 	public static class Store
 	{
-		// Development values of Settings.ClientId / ClientSecret (009_AppCore/src/Settings.cs).
+		// Development values of Settings.ClientId / ClientSecret (App.Core/src/Settings.cs).
 		public const string ClientId = "YOUR_LOCAL_CLIENT_ID", ClientSecret = "YOUR_LOCAL_CLIENT_SECRET";
 		public const int Countdown = 60, SuccessBound = 55;
 		public static readonly object Gate = new object ();
