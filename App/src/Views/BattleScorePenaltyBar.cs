@@ -50,7 +50,7 @@ namespace App.Views
 			_border = FindViewById<View>(Resource.Id.borderLayout);
 			// Outline clipping and the border view are only used from API level 21 on; older
 			// devices leave the border in its layout state.
-			if ((int) Build.VERSION.SdkInt >= 21) {
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) {
 				ClipToOutline = true;
 				_border.Visibility = ViewStates.Visible;
 			}

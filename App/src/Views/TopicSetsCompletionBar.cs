@@ -57,7 +57,7 @@ namespace App.Views
 
             // Outline clipping exists only from API 21, so the rounded background clips the items
             // only on those versions.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 _completionBar.ClipToOutline = true;
         }
 

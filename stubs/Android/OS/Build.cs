@@ -3,6 +3,7 @@ namespace Android.OS
 {
 	public enum BuildVersionCodes
 	{
+		Lollipop = 21,
 		O = 26
 	}
 
