@@ -137,9 +137,9 @@ namespace App.Views
             ((LinearLayout.LayoutParams)topLayoutView.LayoutParameters).Weight = 1 - completionRatio;
             ((LinearLayout.LayoutParams)bottomLayoutView.LayoutParameters).Weight = completionRatio;
 
-            var layoutParams = new LinearLayout.LayoutParams(0, (int)(LayoutParams.MatchParent));
+            var layoutParams = new LinearLayout.LayoutParams(0, LayoutParams.MatchParent);
             layoutParams.MarginStart = itemMargin;
-            layoutParams.Height = (int)LayoutParams.MatchParent;
+            layoutParams.Height = LayoutParams.MatchParent;
             layoutParams.Width = itemSize;
 
             if (firstItem)
