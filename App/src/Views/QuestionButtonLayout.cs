@@ -24,7 +24,7 @@ namespace App.Views
   		private void Initialize(Context context, int column, Option option, int buttonsPerRow, bool even, bool last, BaseStyles baseStyles)
   		{
   			_context = context;
-  			View view = (view = (context.ApplicationContext.GetSystemService(Context.LayoutInflaterService) as LayoutInflater).Inflate(Resource.Layout.items_answerChoice, null));
+  			View view = (context.ApplicationContext.GetSystemService(Context.LayoutInflaterService) as LayoutInflater).Inflate(Resource.Layout.items_answerChoice, null);
   			Button = view.FindViewById<QuestionButton>(Resource.Id.questionButton);
   			this.AddView(view);
   
@@ -52,8 +52,7 @@ namespace App.Views
   				// neighbour; an odd one gets 5dp on its start, so two adjacent buttons leave a
   				// 10dp gap.
   				layoutParams.LeftMargin = (even ? horizontalMargin : middleMargin);
-  				int rightMargin = ((even && !last) ? middleMargin : horizontalMargin);
-  				layoutParams.RightMargin = rightMargin;
+  				layoutParams.RightMargin = ((even && !last) ? middleMargin : horizontalMargin);
   			}
   			layoutParams.TopMargin = horizontalMargin;
   			// Only the last button pads the bottom, giving the whole block a 10dp bottom edge.
