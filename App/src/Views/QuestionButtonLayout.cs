@@ -32,36 +32,36 @@ namespace App.Views
   			// the width.
   			this.LayoutParameters = new TableRow.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent) { Column = column, Weight = 1 };
   
-  			int horizontalMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 10, context.Resources.DisplayMetrics);
+  			int outerMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 10, context.Resources.DisplayMetrics);
   			int middleMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 5, context.Resources.DisplayMetrics);
   			int buttonHeight = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 60, context.Resources.DisplayMetrics);
-  			RelativeLayout.LayoutParams layoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-  			RelativeLayout.LayoutParams layoutParams2 = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+  			RelativeLayout.LayoutParams viewLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+  			RelativeLayout.LayoutParams buttonLayoutParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
   			// With one button per row the height stays wrap-content; with several, both wrapper
   			// and button are fixed at 60dp so a row lines up.
   			if (buttonsPerRow == 1)
   			{
-  				layoutParams.LeftMargin = horizontalMargin;
-  				layoutParams.RightMargin = horizontalMargin;
+  				viewLayoutParams.LeftMargin = outerMargin;
+  				viewLayoutParams.RightMargin = outerMargin;
   			}
   			else
   			{
-  				layoutParams.Height = buttonHeight;
-  				layoutParams2.Height = buttonHeight;
+  				viewLayoutParams.Height = buttonHeight;
+  				buttonLayoutParams.Height = buttonHeight;
   				// An even button gets the 10dp outer margin on its start and 5dp toward its
   				// neighbour; an odd one gets 5dp on its start, so two adjacent buttons leave a
   				// 10dp gap.
-  				layoutParams.LeftMargin = (even ? horizontalMargin : middleMargin);
-  				layoutParams.RightMargin = ((even && !last) ? middleMargin : horizontalMargin);
+  				viewLayoutParams.LeftMargin = (even ? outerMargin : middleMargin);
+  				viewLayoutParams.RightMargin = ((even && !last) ? middleMargin : outerMargin);
   			}
-  			layoutParams.TopMargin = horizontalMargin;
+  			viewLayoutParams.TopMargin = outerMargin;
   			// Only the last button pads the bottom, giving the whole block a 10dp bottom edge.
   			if (last)
   			{
-  				this.SetPadding(0, 0, 0, horizontalMargin);
+  				this.SetPadding(0, 0, 0, outerMargin);
   			}
-  			Button.LayoutParameters = layoutParams2;
-  			view.LayoutParameters = layoutParams;
+  			Button.LayoutParameters = buttonLayoutParams;
+  			view.LayoutParameters = viewLayoutParams;
   			Button.SetColors(baseStyles);
   			Button.Text = option.Name;
   			Button.Option = option;
