@@ -83,17 +83,17 @@ namespace App.Views
                 var isFirstItem = true;
                 // Slots that fit, minus one spare, e.g. width 300 with size 20 and margin 10 gives
                 // 300 / 30 - 1 = 9 slots.
-                var totalItemWidth = Width / (itemSize + itemMargin) - 1;
+                var freeSlots = Width / (itemSize + itemMargin) - 1;
 
                 // Not-started sets claim slots first, then attempted, then completed, so when
                 // space runs out completed sets are the ones dropped.
-                var setsNotStartedToShow = totalItemWidth >= setsNotStarted ? setsNotStarted : totalItemWidth;
-                totalItemWidth -= setsNotStartedToShow;
+                var setsNotStartedToShow = freeSlots >= setsNotStarted ? setsNotStarted : freeSlots;
+                freeSlots -= setsNotStartedToShow;
 
-                var setsAttemptedToShow = totalItemWidth >= setsAttempted ? setsAttempted : totalItemWidth;
-                totalItemWidth -= setsAttemptedToShow;
+                var setsAttemptedToShow = freeSlots >= setsAttempted ? setsAttempted : freeSlots;
+                freeSlots -= setsAttemptedToShow;
 
-                var setsCompletedToShow = totalItemWidth >= setsCompleted ? setsCompleted : totalItemWidth;
+                var setsCompletedToShow = freeSlots >= setsCompleted ? setsCompleted : freeSlots;
 
                 for (int i = 0; i < setsCompletedToShow; i++)
                 {
