@@ -61,7 +61,7 @@ namespace App.Views
 			// A count of zero or less leaves the existing segments untouched.
 			if (viewNumber > 0)
 			{
-				int width = (int) Resources.GetDimension(Resource.Dimension.penaltyBarSeparation);
+				int separationMargin = (int) Resources.GetDimension(Resource.Dimension.penaltyBarSeparation);
 		
 				_penaltyBar.RemoveAllViews ();
 				for (int i = 0; i < viewNumber; i++)
@@ -73,8 +73,8 @@ namespace App.Views
 					LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(0, LayoutParams.MatchParent)
 					{
 						Weight = 1,
-						MarginStart = width,
-						MarginEnd = width
+						MarginStart = separationMargin,
+						MarginEnd = separationMargin
 					};
 					if (i == 0)
 					{
