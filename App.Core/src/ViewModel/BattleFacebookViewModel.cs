@@ -12,7 +12,7 @@ namespace App.Core.ViewModel
 	/// </summary>
 	public class BattleFacebookViewModel : BattleViewModelBase
 	{
-		List<BattlePlayerViewModel> _battlePlayerViewModel;
+		List<BattlePlayerViewModel> _battlePlayerViewModelList;
 
 		public BattleFacebookViewModel ()
 		{
@@ -38,11 +38,11 @@ namespace App.Core.ViewModel
 
 		public List<BattlePlayerViewModel> BattlePlayerViewModelList {
 			get {
-				return _battlePlayerViewModel;
+				return _battlePlayerViewModelList;
 			}
 
 			set {
-				_battlePlayerViewModel = value;
+				_battlePlayerViewModelList = value;
 				this.RaisePropertyChanged (() => this.BattlePlayerViewModelList);
 			}
 		}

@@ -12,21 +12,21 @@ namespace App.Core.ViewModel
 	/// </summary>
 	public class BattleHistoryViewModel : BattleViewModelBase
 	{
-		List<BattleResultViewModel> _battlePlayers;
+		List<BattleResultViewModel> _battles;
 
 		public BattleHistoryViewModel ()
 		{
-			_battlePlayers = new List<BattleResultViewModel> ();
+			_battles = new List<BattleResultViewModel> ();
 			var battleStyle = BaseStyles.GetSchema (ColorName.Red, ColorName.Green);
 			BaseStyles.CurrentBattleSchema = battleStyle;
 			Styles = battleStyle;
 		}
 
 		public List<BattleResultViewModel> Battles {
-			get {  return _battlePlayers; }
+			get {  return _battles; }
 			set {
-				if (_battlePlayers != value) {
-					_battlePlayers = value;
+				if (_battles != value) {
+					_battles = value;
 					this.RaisePropertyChanged (() => this.Battles);
 				}
 			
@@ -63,9 +63,9 @@ namespace App.Core.ViewModel
 
 					// Created is sorted descending so the most recent battle is at the top.
 					var sort = uiModel.OrderByDescending(x => x.Created);
-					foreach (var player in sort)
+					foreach (var battle in sort)
 					{
-						battleListModel.Add(new BattleResultViewModel(player));
+						battleListModel.Add(new BattleResultViewModel(battle));
 					}
 				}
 

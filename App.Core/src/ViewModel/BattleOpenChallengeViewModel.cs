@@ -6,7 +6,7 @@ namespace App.Core.ViewModel
 {
 	public class BattleOpenChallengeViewModel
 	{
-		private Battle _battlePlayer;
+		private Battle _battle;
 		/// <summary>
 		/// Seven days; the challenger may withdraw their own open challenge only once at least this
 		/// long has passed since it was created.
@@ -24,7 +24,7 @@ namespace App.Core.ViewModel
 		/// </summary>
 		public BattleOpenChallengeViewModel(Battle battle, DateTime lastLoadingTimestamp, BattleHomeViewModel parentViewModel, DateTime? currentTime = null, ILocaleHelper localeHelper = null)
 		{
-			_battlePlayer = battle;
+			_battle = battle;
 			_lastLoadingTimestamp = lastLoadingTimestamp;
 			_parentViewModel = parentViewModel;
 			_currentTime = currentTime ?? DateTime.Now;
@@ -33,19 +33,19 @@ namespace App.Core.ViewModel
 
 		public int BattleId
 		{
-			get { return _battlePlayer.Id; }
+			get { return _battle.Id; }
 		}
 
 		public DateTime ChallengeTime
 		{
-			get { return _battlePlayer.Created; }
+			get { return _battle.Created; }
 		}
 
 		public string OpponentName
 		{
 			get
 			{			
-				return _battlePlayer.Opponent == null ? _localeHelper.Localize("BattleChallengeLabelWaitingPlayer") : _battlePlayer.Opponent.Displayname;
+				return _battle.Opponent == null ? _localeHelper.Localize("BattleChallengeLabelWaitingPlayer") : _battle.Opponent.Displayname;
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace App.Core.ViewModel
 		{
 			get
 			{
-				return _battlePlayer.Opponent == null ? "?" : _battlePlayer.Opponent.FightsWon.ToString();
+				return _battle.Opponent == null ? "?" : _battle.Opponent.FightsWon.ToString();
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace App.Core.ViewModel
 		{
 			get
 			{
-				return _battlePlayer.Opponent == null ? "?" : _battlePlayer.Opponent.FightsLost.ToString();
+				return _battle.Opponent == null ? "?" : _battle.Opponent.FightsLost.ToString();
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace App.Core.ViewModel
 			{
 				// With no OpponentCloser the challenge is still open to a random opponent, so no
 				// elapsed-time text applies.
-				if (_battlePlayer.OpponentCloser == null)
+				if (_battle.OpponentCloser == null)
 				{
 					return _localeHelper.Localize("BattleChallengeLabelRandom");
 				}
@@ -89,7 +89,7 @@ namespace App.Core.ViewModel
 				// Compares by Id, whereas LoggedInPlayerIsChallenger compares references; the two
 				// can disagree when Player and OpponentOpener are separate objects with the same
 				// Id.
-				return _battlePlayer.OpponentOpener.Id == _battlePlayer.Player.Id;
+				return _battle.OpponentOpener.Id == _battle.Player.Id;
 			}
 		}
 
@@ -119,7 +119,7 @@ namespace App.Core.ViewModel
 				{
 					// Label choice uses the reference comparison, while CanCancelBattle uses the
 					// Id comparison.
-					return LoggedInPlayerIsChallenger(_battlePlayer) ? _localeHelper.Localize("BattleButtonCancel") : _localeHelper.Localize("BattleButtonReject");
+					return LoggedInPlayerIsChallenger(_battle) ? _localeHelper.Localize("BattleButtonCancel") : _localeHelper.Localize("BattleButtonReject");
 				}
 
 				// Empty text when cancelling is not allowed.
@@ -132,13 +132,13 @@ namespace App.Core.ViewModel
 			get  
 			{
 				// New means created after the previous load and received rather than sent.
-				return _battlePlayer.Created > _lastLoadingTimestamp && !IsCurrentPlayerChallenger;
+				return _battle.Created > _lastLoadingTimestamp && !IsCurrentPlayerChallenger;
 			}
 		}
 
 		private TimeSpan GetEllapsedTime()
 		{
-			TimeSpan ellapsedTime = _currentTime - _battlePlayer.Created;
+			TimeSpan ellapsedTime = _currentTime - _battle.Created;
 			return ellapsedTime;
 		}
 
@@ -146,7 +146,7 @@ namespace App.Core.ViewModel
 		{
 			TimeSpan ellapsedTime = GetEllapsedTime();
 
-			bool userIsChallenger = LoggedInPlayerIsChallenger(_battlePlayer);
+			bool userIsChallenger = LoggedInPlayerIsChallenger(_battle);
 
 			// Days and Hours are components, not totals: 1 day 5 hours falls to the day branch and
 			// shows 1; 0 days 3 hours 50 minutes shows 3 hours.

@@ -126,14 +126,14 @@ namespace App.Core.ViewModel
 		}
 
 		// internal result list for pagination
-		List<BattlePlayerViewModel> _battlePlayerPlayers;
+		List<BattlePlayerViewModel> _battlePlayers;
 		public List<BattlePlayerViewModel> BattlePlayers {
 			get { 
 				// Returns a fresh empty list when unset, so items added to that list are lost.
-				return _battlePlayerPlayers ?? new List<BattlePlayerViewModel>();
+				return _battlePlayers ?? new List<BattlePlayerViewModel>();
 			}
 			set { 
-				_battlePlayerPlayers = value;
+				_battlePlayers = value;
 				this.RaisePropertyChanged (() => this.BattlePlayers);
 			}
 		}
