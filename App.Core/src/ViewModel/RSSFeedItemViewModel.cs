@@ -10,9 +10,9 @@ namespace App.Core.ViewModel
     {
         public RSSFeedItem Model { get; set; }
 
-        public RSSFeedItemViewModel(RSSFeedItem RSSFeedItemModel)
+        public RSSFeedItemViewModel(RSSFeedItem rssFeedItemModel)
         {
-            Model = RSSFeedItemModel;
+            Model = rssFeedItemModel;
         }
     }
 }

@@ -166,21 +166,21 @@ namespace App.Core.ViewModel
 				// achievements[i] throws and the catch below handles it.
 				if(levels.Count != achievements.Count)
 					Log.Console("Levels and States not corresponding", levels, achievements);
-				var tmp = new List<QuizViewModel>();
+				var levelViewModels = new List<QuizViewModel>();
 				for(int i=0; i<levels.Count; i++)
 				{
-					var model2 = levels[i];
+					var level = levels[i];
 					var achievement = achievements[i];
 					// Level names are 1-based positions, e.g. index 0 becomes "1", so a level's
 					// name depends on the order the fetch returns.
-					model2.Name = (i+1).ToString();
-					model2.Achievement = achievement;
-					tmp.Add(new QuizViewModel(model2, this));
+					level.Name = (i+1).ToString();
+					level.Achievement = achievement;
+					levelViewModels.Add(new QuizViewModel(level, this));
 					// Ends as the last index (Count - 1), e.g. 4 for five levels, and stays
 					// unchanged when the list is empty.
 					_higherLevel = i;
 				}
-				Levels = tmp;
+				Levels = levelViewModels;
 				IsReady = true;
 
 			}

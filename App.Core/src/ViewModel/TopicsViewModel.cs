@@ -81,14 +81,14 @@ namespace App.Core.ViewModel
 					await OpinionQuestion.Fetch();
 				
 				var topics = await Topic.FetchAll();
-				var tmp = new List<TopicViewModel>();
+				var topicViewModels = new List<TopicViewModel>();
 				foreach (var topic in topics)
-					tmp.Add(new TopicViewModel(topic));
+					topicViewModels.Add(new TopicViewModel(topic));
 				
 				// Set only after a successful fetch, so a failure leaves the throttle open and the
 				// next call retries.
 				_lastLoadedTime = DateTime.UtcNow;
-				Topics = tmp;
+				Topics = topicViewModels;
 
 			}
 			catch (Exception exc)
