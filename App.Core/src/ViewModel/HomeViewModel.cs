@@ -152,11 +152,9 @@ namespace App.Core.ViewModel
         {
             get
             {
-                // Its target method name is spelled differently from its command name; search for
-                // both when renaming.
                 return _navigateToFavoriteFurtherInfosCommand ?? (_navigateToFavoriteFurtherInfosCommand = new RelayCommand(async () =>
                 {
-                    ExecuteNavigateToFavoriteFurtherinfosAsync();
+                    ExecuteNavigateToFavoriteFurtherInfosAsync();
                 }));
             }
         }
@@ -168,7 +166,7 @@ namespace App.Core.ViewModel
                 return _navigateToTamaVideosCommand
                        ?? (_navigateToTamaVideosCommand = new RelayCommand(async () =>
                        {
-                           ExecuteNavigateTamaVideosAsync();
+                           ExecuteNavigateToTamaVideosAsync();
                        }));
             }
         }
@@ -198,7 +196,7 @@ namespace App.Core.ViewModel
                 return _navigateToBattleResultCommand
                        ?? (_navigateToBattleResultCommand = new RelayCommand<int>(async (id) =>
                        {
-                           ExecuteNavigateToBattleresultAsync(id);
+                           ExecuteNavigateToBattleResultAsync(id);
                        }));
             }
         }
@@ -306,7 +304,7 @@ namespace App.Core.ViewModel
             }
         }
 
-        private async Task ExecuteNavigateToFavoriteFurtherinfosAsync()
+        private async Task ExecuteNavigateToFavoriteFurtherInfosAsync()
         {
             try
             {
@@ -318,7 +316,7 @@ namespace App.Core.ViewModel
             }
         }
 
-        private async Task ExecuteNavigateTamaVideosAsync()
+        private async Task ExecuteNavigateToTamaVideosAsync()
         {
             try
             {
@@ -347,7 +345,7 @@ namespace App.Core.ViewModel
             }
         }
 
-        private async Task ExecuteNavigateToBattleresultAsync(int id)
+        private async Task ExecuteNavigateToBattleResultAsync(int id)
         {
             try
             {
