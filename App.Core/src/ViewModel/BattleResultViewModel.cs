@@ -110,7 +110,7 @@ namespace App.Core.ViewModel
 
 				// Truncated to a whole percent, e.g. 7 of 9 gives 77; with 0 questions the float
 				// result is NaN or infinity before the cast.
-				return (int)((float)PlayerCorrectQuestions / (float)TotalNumberOfQuestions * 100f);
+				return (int)((float)PlayerCorrectQuestions / TotalNumberOfQuestions * 100f);
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace App.Core.ViewModel
 					return 0;
 				}
 
-				return  (int)((float)OpponentCorrectQuestions / (float)TotalNumberOfQuestions * 100f);
+				return  (int)((float)OpponentCorrectQuestions / TotalNumberOfQuestions * 100f);
 			}
 		}
 

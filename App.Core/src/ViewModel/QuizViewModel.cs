@@ -345,7 +345,7 @@ namespace App.Core.ViewModel
 
             // Integer truncation, for example 7 of 9 gives 77.7, stored as 77. With no scored
             // questions the division is 0/0 in float.
-            results.SucceedPercentage = (int)((((float)results.TotalCorrectAnswers) / ((float)results.TotalQuizQuestions)) * 100);
+            results.SucceedPercentage = (int)((((float)results.TotalCorrectAnswers) / results.TotalQuizQuestions) * 100);
             results.SuccessCurrentRound = results.SucceedPercentage >= Config.SuccessBound;
             // Once a level has been achieved, a later failed round still reports success, while
             // SuccessCurrentRound tells the rounds apart.

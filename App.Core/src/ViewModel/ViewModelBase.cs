@@ -68,7 +68,7 @@ namespace App.Core.ViewModel
 			// on the main thread, so a change is seen by bound views later, never during the
 			// setter call. Async commands may resume off the UI thread, which is why the hop is
 			// made here for all of them.
-			MainThreadHelper.Dispatcher.BeginInvoke((Action) (() => base.RaisePropertyChanged(propertyExpression)));
+			MainThreadHelper.Dispatcher.BeginInvoke(() => base.RaisePropertyChanged(propertyExpression));
 		}
 
 		/// <summary>
