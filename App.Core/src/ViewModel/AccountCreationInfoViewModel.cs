@@ -316,11 +316,9 @@ namespace App.Core.ViewModel
 
             set
             {
-                var countryIndex = value;
                 // ElementAt throws when the index is out of range, so the caller must pass a
                 // position inside SupportedCountries.
-                var newCountry = SupportedCountryCodes.Keys.ToList().ElementAt(countryIndex);
-                CountryCode = newCountry;
+                CountryCode = SupportedCountryCodes.Keys.ToList().ElementAt(value);
             }
         }
 
@@ -419,9 +417,7 @@ namespace App.Core.ViewModel
 
             set
             {
-                var languageIndex = value;
-                var newLanguage = _supportedLanguages.Values.ToList().ElementAt(languageIndex);
-                LanguageCode = newLanguage;
+                LanguageCode = _supportedLanguages.Values.ToList().ElementAt(value);
             }
         }
 

@@ -166,9 +166,7 @@ namespace App.Core.ViewModel
 
             set
             {
-                var countryIndex = value;
-                var newCountry = SupportedCountryCodes.Keys.ToList().ElementAt(countryIndex);
-                CountryCode = newCountry;
+                CountryCode = SupportedCountryCodes.Keys.ToList().ElementAt(value);
             }
         }
 
@@ -254,9 +252,7 @@ namespace App.Core.ViewModel
 
             set
             {
-                var languageIndex = value;
-                var newLanguage = _supportedLanguages.Values.ToList().ElementAt(languageIndex);
-                LanguageCode = newLanguage;
+                LanguageCode = _supportedLanguages.Values.ToList().ElementAt(value);
             }
         }
 

@@ -138,8 +138,7 @@ namespace App.Core.ViewModel
 
 		private TimeSpan GetEllapsedTime()
 		{
-			TimeSpan ellapsedTime = _currentTime - _battle.Created;
-			return ellapsedTime;
+			return _currentTime - _battle.Created;
 		}
 
 		private string FormatEllapsedTimeWithOpponentText()

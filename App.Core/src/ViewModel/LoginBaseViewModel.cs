@@ -44,8 +44,7 @@ namespace App.Core.ViewModel
             try
             {
                 var token = _facebookAccountInfoViewModel.AccessToken;
-                var updatedUser = await User.UpdateUser(new User() { FacebookAccessToken = token});
-                CurrentUser = updatedUser;
+                CurrentUser = await User.UpdateUser(new User() { FacebookAccessToken = token});
                 Api.Instance.AuthorizeFacebook(token);
                 await Api.Instance.GetUser(CurrentUser.Username);
 

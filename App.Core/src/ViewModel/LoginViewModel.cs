@@ -48,8 +48,7 @@ namespace App.Core.ViewModel
                     return;    
                 // A null value throws here. Trimming happens before comparing on the next set, so
                 // " bob" and "bob" store the same value.
-                string trimmed = value.Trim();
-                _username = trimmed ;  
+                _username = value.Trim();
                 _usernameValidator.Input = _username;
                 EvalValidity();
                 RaisePropertyChanged("Username");
@@ -66,8 +65,7 @@ namespace App.Core.ViewModel
             {
                 if (value == _password)
                     return;
-                string trimmed = value.Trim();
-                _password = trimmed;
+                _password = value.Trim();
                 _passwordValidator.Input = _password;
                 EvalValidity();
                 RaisePropertyChanged("Password");

@@ -413,7 +413,7 @@ namespace App.Core.ViewModel
         /// </summary>
         private string GetFeedbackText(bool answerIsCorrect)
         {
-            var feedbackText = string.Empty;
+            string feedbackText;
             if (answerIsCorrect)
             {
                 feedbackText = _feedbackTextPositive[_feedbackTextPositivePosition];

@@ -117,10 +117,8 @@ namespace App.Core.ViewModel
             }
             set
             {
-                int index = value;
                 // An index outside the list throws from ElementAt.
-                string languageCode = _supportedLanguages.Values.ToList().ElementAt(index);
-                LanguageCode = languageCode;
+                LanguageCode = _supportedLanguages.Values.ToList().ElementAt(value);
             }
         }
 
@@ -146,9 +144,8 @@ namespace App.Core.ViewModel
             try
             {
                 // Sends only the language; the server response replaces CurrentUser.
-                User updatedUser = await User.UpdateUser(new User { Language = LanguageCode });
+                CurrentUser = await User.UpdateUser(new User { Language = LanguageCode });
 
-                CurrentUser = updatedUser;
                 // Records that a language has been chosen explicitly.
                 Core.LocalStorageHelper.Instance.SetUserSelectedLanguage(true);
 
