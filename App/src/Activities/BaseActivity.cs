@@ -131,11 +131,11 @@ namespace App.Activities
 
         private void SetRTL()
         {
-            Java.Util.Locale new_locale = new Java.Util.Locale(Ixsavik.Language.Locale.Instance.CultureInfo.Name);
+            Java.Util.Locale newLocale = new Java.Util.Locale(Ixsavik.Language.Locale.Instance.CultureInfo.Name);
             Configuration config = Resources.Configuration;
-            config.SetLocale(new_locale);
+            config.SetLocale(newLocale);
             // Layout direction follows the locale, so right-to-left languages mirror the layout.
-            config.SetLayoutDirection(new_locale);
+            config.SetLayoutDirection(newLocale);
             Resources.UpdateConfiguration(config, (DisplayMetrics)null);
         }
     }

@@ -168,14 +168,14 @@ namespace App.Activities
 				int x = (int)ev.GetX();
 				int y = (int)ev.GetY();
 
-				int[] evalutateStarsInWindow = _quizEvaluateView.GetEvaluateStarsViewLocationInWindow();
+				int[] evaluateStarsInWindow = _quizEvaluateView.GetEvaluateStarsViewLocationInWindow();
 				View evaluateStarsView = _quizEvaluateView.FindViewById<View>(Resource.Id.QuizResultEvaluate_rating);
-				int evalutateStarsViewStartX = evalutateStarsInWindow[0];
-				int evalutateStarsViewEndX = evalutateStarsInWindow[0] + evaluateStarsView.Width;
-				int evalutateStarsViewStartY = evalutateStarsInWindow[1];
-				int evalutateStarsViewEndY = evalutateStarsInWindow[1] + evaluateStarsView.Height;
+				int evaluateStarsViewStartX = evaluateStarsInWindow[0];
+				int evaluateStarsViewEndX = evaluateStarsInWindow[0] + evaluateStarsView.Width;
+				int evaluateStarsViewStartY = evaluateStarsInWindow[1];
+				int evaluateStarsViewEndY = evaluateStarsInWindow[1] + evaluateStarsView.Height;
 
-				if (x > evalutateStarsViewStartX && x < evalutateStarsViewEndX && y > evalutateStarsViewStartY && y < evalutateStarsViewEndY)
+				if (x > evaluateStarsViewStartX && x < evaluateStarsViewEndX && y > evaluateStarsViewStartY && y < evaluateStarsViewEndY)
 				{
 					_isTouchingRatingView = true;
 				}

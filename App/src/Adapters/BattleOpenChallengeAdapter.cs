@@ -44,18 +44,18 @@ namespace App.Adapters
 
             var battleChallenge = BattleOpenChallenges[position];
 
-            var newNotityViewImage = view.FindViewById<ImageView>(Resource.Id.new_battleopenchallenge_notify);
-            newNotityViewImage.SetImageResource(LocalizationHelper.GetNewTopicImageResourceId());
+            var newNotifyImageView = view.FindViewById<ImageView>(Resource.Id.new_battleopenchallenge_notify);
+            newNotifyImageView.SetImageResource(LocalizationHelper.GetNewTopicImageResourceId());
 
             // Visibility is set in both branches because a recycled row may still show the marker
             // from another challenge.
             if (battleChallenge.IsNewChallenged)
             {
-                newNotityViewImage.Visibility = ViewStates.Visible;
+                newNotifyImageView.Visibility = ViewStates.Visible;
             }
             else
             {
-                newNotityViewImage.Visibility = ViewStates.Gone;                
+                newNotifyImageView.Visibility = ViewStates.Gone;                
             }
 
             var textViewName = view.FindViewById<BaseTextView>(Resource.Id.battle_open_challenge_participant_name);
