@@ -43,14 +43,14 @@ namespace App.Activities
 			// A view model from the navigation service carries the same values as the extras.
 			var parameter = GlobalNavigation.GetParameter<BattleHomeViewModel>(intent);
 			// Defaults to false when the extra is absent.
-			var shouldScrollDummyValue = parameter?.ScrollToChallenges ?? intent.GetBooleanExtra("ShouldScrollToChallengesList", false);
+			var shouldScrollToChallenges = parameter?.ScrollToChallenges ?? intent.GetBooleanExtra("ShouldScrollToChallengesList", false);
 
 			// The current static value is the fallback, so an intent without the extra keeps the
 			// previous mode.
 			_isChallengeMode = parameter?.IsChallengeView ?? intent.GetBooleanExtra("BattleHomeIsChallenge", _isChallengeMode);
 			ActionBarTitle = _isChallengeMode ? TogetherStrings.Localize("BattleChallengeTitle") : TogetherStrings.Localize("BattleModeTitle");
 
-			var battleHomeFragment = BattleHomeFragment.NewInstance(shouldScrollDummyValue, _isChallengeMode, parameter?.JumpToResult ?? 0);
+			var battleHomeFragment = BattleHomeFragment.NewInstance(shouldScrollToChallenges, _isChallengeMode, parameter?.JumpToResult ?? 0);
 			var fragmentTransaction = SupportFragmentManager.BeginTransaction();
 			fragmentTransaction.Replace(Resource.Id.content_frame, battleHomeFragment);
 			fragmentTransaction.Commit();

@@ -51,7 +51,7 @@ namespace App.Activities
 		private SoloScoreToolbar _scoreToolbar;
 		private QuestionFragment _questionFragment;
 		private RelativeLayout _body;
-		private Android.OS.PowerManager.WakeLock _wl;
+		private Android.OS.PowerManager.WakeLock _wakeLock;
 		private WebBrowserHelper _webHelper;
 		private bool _paused;
 		private bool _waitingToStartQuiz;
@@ -239,8 +239,8 @@ namespace App.Activities
 			var pm = (Android.OS.PowerManager)GetSystemService(PowerService);
 			// Keeps the screen on (dimmed) while the quiz is visible; released in OnPause so every
 			// Acquire has one Release.
-			_wl = pm.NewWakeLock(Android.OS.WakeLockFlags.ScreenDim, "PolitboxDim");
-			_wl.Acquire();
+			_wakeLock = pm.NewWakeLock(Android.OS.WakeLockFlags.ScreenDim, "PolitboxDim");
+			_wakeLock.Acquire();
 			_paused = false;
 		}
 
@@ -264,7 +264,7 @@ namespace App.Activities
 		{
 			base.OnPause();
 			_paused = true;
-			_wl.Release();
+			_wakeLock.Release();
 		}
 
 		public override void OnBackPressed()

@@ -141,11 +141,11 @@ namespace App.Adapters
 			// recycled row drops the margin once the cancel button is hidden.
 			if(battleChallenge.CanCancelBattle && !battleChallenge.IsCurrentPlayerChallenger)
 			{
-                var marginEnd = (int)view.Resources.GetDimension (Resource.Dimension.SpaceTiny);
+                var marginStart = (int)view.Resources.GetDimension (Resource.Dimension.SpaceTiny);
 				// Assumes the button sits in a LinearLayout; any other parent makes the cast null
 				// and the next line throws.
 				var buttonParams = confirmBattleView.LayoutParameters as LinearLayout.LayoutParams;
-				buttonParams.MarginStart = marginEnd;
+				buttonParams.MarginStart = marginStart;
 				confirmBattleView.LayoutParameters = buttonParams;
 			}
 			else

@@ -77,7 +77,7 @@ namespace App.Adapters
                 if (type == TYPE_TOPIC)
                 {
                     TopicViewModel topic = null;
-                    TopicCompletionViewModel progressive = null;
+                    TopicCompletionViewModel topicCompletion = null;
                     var realPosition = 0;
                     var isTopicNew = false;
                     if (_mode == TopicsViewModel.TopicsMode.Quiz)
@@ -86,7 +86,7 @@ namespace App.Adapters
                         // ElementAt walks the sequence when it is not a list, so each row can cost
                         // a scan.
                         topic = _topics.ElementAt(realPosition);
-                        progressive = topic.CompletionViewModel;
+                        topicCompletion = topic.CompletionViewModel;
                         isTopicNew = topic.Model.IsNew;
                     }
                     else
@@ -99,7 +99,7 @@ namespace App.Adapters
                     var schema = topic.Model.GetSchema();
                     var imageUrl = topic.Model.Image;
                     var title = topic.Model.Name?.ToUpperInvariant() ?? string.Empty;
-                    barItemView.UpdateViewContent(schema, title, true, true, isTopicNew, progressive);
+                    barItemView.UpdateViewContent(schema, title, true, true, isTopicNew, topicCompletion);
 
                     if (imageUrl != null)
                     {
