@@ -136,7 +136,7 @@ namespace App.Activities
             config.SetLocale(newLocale);
             // Layout direction follows the locale, so right-to-left languages mirror the layout.
             config.SetLayoutDirection(newLocale);
-            Resources.UpdateConfiguration(config, (DisplayMetrics)null);
+            Resources.UpdateConfiguration(config, null);
         }
     }
 }

@@ -299,7 +299,7 @@ namespace App.Activities
 			int logoHeightInDp = 140;
 			// Adds 140 dp of space for the logo. Example: at density 2.0 this is 280 px, so a 900
 			// px centre layout gives a 1180 px bitmap.
-			int logoHeightInPx = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, (float)logoHeightInDp, Resources.DisplayMetrics);
+			int logoHeightInPx = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, logoHeightInDp, Resources.DisplayMetrics);
 			int height = _centerLayout.Height + logoHeightInPx;
 			int width = _centerLayout.Width;
 
