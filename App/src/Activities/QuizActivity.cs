@@ -74,8 +74,7 @@ namespace App.Activities
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
-			var viewModel = GlobalNavigation.GetParameter<QuizViewModel>(Intent);
-			_viewModelBase = viewModel;
+			_viewModelBase = GlobalNavigation.GetParameter<QuizViewModel>(Intent);
 			if (_viewModelBase == null)
 			{	// fixes the mysterious "android.content.ActivityNotFoundException: Unable to find explicit activity class  exists in application" issue
 				// when the app is not opened via the task manager
