@@ -43,11 +43,11 @@ namespace App.Activities
 			// A view model from the navigation service carries the same values as the extras.
 			var parameter = GlobalNavigation.GetParameter<BattleHomeViewModel>(intent);
 			// Defaults to false when the extra is absent.
-			var shouldScrollToChallenges = parameter?.ScrollToChallenges ?? intent.GetBooleanExtra("ShouldScrollToChallengesList", false);
+			var shouldScrollToChallenges = parameter?.ScrollToChallenges ?? intent.GetBooleanExtra(ViewModelLocator.ShouldScrollToChallengesListParam, false);
 
 			// The current static value is the fallback, so an intent without the extra keeps the
 			// previous mode.
-			_isChallengeMode = parameter?.IsChallengeView ?? intent.GetBooleanExtra("BattleHomeIsChallenge", _isChallengeMode);
+			_isChallengeMode = parameter?.IsChallengeView ?? intent.GetBooleanExtra(ViewModelLocator.BattleHomeIsChallenge, _isChallengeMode);
 			ActionBarTitle = _isChallengeMode ? TogetherStrings.Localize("BattleChallengeTitle") : TogetherStrings.Localize("BattleModeTitle");
 
 			var battleHomeFragment = BattleHomeFragment.NewInstance(shouldScrollToChallenges, _isChallengeMode, parameter?.JumpToResult ?? 0);

@@ -26,11 +26,11 @@ namespace App.Activities
 			BattleResultViewModel resultViewModel = null;
 
 			// The id path builds its own view model and never finishes early.
-			if (Intent.HasExtra("BattleResultId"))
+			if (Intent.HasExtra(ViewModelLocator.BattleResultIdParam))
 			{
 				// Zero is only a default and is not used, because HasExtra already confirmed the
 				// key.
-				resultViewModel = new BattleResultViewModel(Intent.GetIntExtra("BattleResultId", 0));
+				resultViewModel = new BattleResultViewModel(Intent.GetIntExtra(ViewModelLocator.BattleResultIdParam, 0));
 			}
 			else
 			{
@@ -65,9 +65,9 @@ namespace App.Activities
 		{
 			base.OnNewIntent(intent);
 
-			if (intent.HasExtra("BattleResultId"))
+			if (intent.HasExtra(ViewModelLocator.BattleResultIdParam))
 			{
-				BattleResultViewModel resultViewModel = new BattleResultViewModel(intent.GetIntExtra("BattleResultId", 0));
+				BattleResultViewModel resultViewModel = new BattleResultViewModel(intent.GetIntExtra(ViewModelLocator.BattleResultIdParam, 0));
 				CreateAndDisplayFragment(resultViewModel);
 			}
 		}
