@@ -84,7 +84,7 @@ namespace App.Adapters
         class LevelItemViewHolder : RecyclerView.ViewHolder
         {
             BaseStyles _styles;
-            int _items_count;
+            int _itemsCount;
             private const int _horizontalMargin = 15;
             private const int _edgeHorizontalMargin = 30;
 
@@ -93,7 +93,7 @@ namespace App.Adapters
             public TextView answersCountTextView { get; set; }
             public LinearLayout background { get; set; }
 
-            public LevelItemViewHolder(View itemView, BaseStyles styles, int items_count, Action<int> listener) : base(itemView)
+            public LevelItemViewHolder(View itemView, BaseStyles styles, int itemsCount, Action<int> listener) : base(itemView)
             {
                 view = itemView;
                 titleTextView = view.FindViewById<BaseTextView>(Resource.Id.LevelItemView_title);
@@ -104,7 +104,7 @@ namespace App.Adapters
                 // current position.
                 itemView.Click += (sender, e) => listener(base.AdapterPosition);
                 _styles = styles;
-                _items_count = items_count;
+                _itemsCount = itemsCount;
             }
 
             public void setupContent(QuizViewModel viewModel, int position)
@@ -143,7 +143,7 @@ namespace App.Adapters
                 {
                     layoutParams.MarginStart = _edgeHorizontalMargin;
                 }
-                if (position + 1 == _items_count)
+                if (position + 1 == _itemsCount)
                 {
                     layoutParams.MarginEnd = _edgeHorizontalMargin;
                 }
