@@ -154,7 +154,7 @@ namespace App.Fragments
         public override void OnActivityResult (int requestCode, int resultCode, Intent data)
         {
             base.OnActivityResult (requestCode, resultCode, data);
-            _callbackManager.OnActivityResult (requestCode, (int)resultCode, data);
+            _callbackManager.OnActivityResult (requestCode, resultCode, data);
         }
 
         public override void RegisterUIEventListeners ()
@@ -310,10 +310,8 @@ namespace App.Fragments
                         // of the inline progress bar. The flag is never cleared in this class.
                         _displayProgressDialog = true;
                         
-                        // The cast to object compares the reference directly, so any equality
-                        // operator defined on the access token type is bypassed.
-                        CreateAccountViewModel.FacebookAccountInfoViewModel.AccessToken = ((object)loginResult.AccessToken != null) ? loginResult.AccessToken.Token : null;
-                        CreateAccountViewModel.FacebookAccountInfoViewModel.UserId = ((object)loginResult.AccessToken != null) ? loginResult.AccessToken.UserId : null;
+                        CreateAccountViewModel.FacebookAccountInfoViewModel.AccessToken = (loginResult.AccessToken != null) ? loginResult.AccessToken.Token : null;
+                        CreateAccountViewModel.FacebookAccountInfoViewModel.UserId = (loginResult.AccessToken != null) ? loginResult.AccessToken.UserId : null;
 
                         _viewModelBase.LoadDataCommand = CreateAccountViewModel.FacebookLoginCommand;
                         CreateAccountViewModel.FacebookLoginCommand.Execute (null);

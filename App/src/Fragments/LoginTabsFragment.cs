@@ -397,7 +397,7 @@ namespace App.Fragments
 		{
 			base.OnResume();
 
-			((LoginBaseViewModel)_loginFragment.LoginViewModel).FacebookLoggedIn += _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
+			_loginFragment.LoginViewModel.FacebookLoggedIn += _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved += _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
 			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated += _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
@@ -406,7 +406,7 @@ namespace App.Fragments
 		{
 			base.OnPause();
 
-			((LoginBaseViewModel)_loginFragment.LoginViewModel).FacebookLoggedIn -= _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
+			_loginFragment.LoginViewModel.FacebookLoggedIn -= _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved -= _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
 			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated -= _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
