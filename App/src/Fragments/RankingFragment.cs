@@ -33,7 +33,7 @@ namespace App.Fragments
         private NormalButton _inviteFacebookFriends;
         private Android.Graphics.Drawables.LayerDrawable _normalBackground, _highlightedBackground;
 
-        new public RankingViewModel RankingViewModel
+        public RankingViewModel RankingViewModel
         {
             get { return _viewModelBase as RankingViewModel; }
         }

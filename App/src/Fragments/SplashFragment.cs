@@ -19,7 +19,7 @@ namespace App.Fragments
         private RelativeLayout _containerView;
         private ProgressBar _progressBar;
 
-        new private SplashViewModel MyAppViewModel
+        private SplashViewModel MyAppViewModel
         {
             get { return _viewModelBase as SplashViewModel; }
         }

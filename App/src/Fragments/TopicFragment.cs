@@ -34,7 +34,7 @@ namespace App.Fragments
 
         private LevelsAdapter _adapter;
 
-        new private TopicViewModel TopicViewModel
+        private TopicViewModel TopicViewModel
         {
             get { return _viewModelBase as TopicViewModel; }
         }
