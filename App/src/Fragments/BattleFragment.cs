@@ -44,12 +44,10 @@ namespace App.Fragments
 		{
 			FragmentCache.Instance.SaveFragmentParameter("BattleViewModel", viewModel);
 
-			var frag = new BattleFragment
+			return new BattleFragment
 			{
 				Arguments = new Bundle()
 			};
-
-			return frag;
 		}
 
         /// <summary>

@@ -45,12 +45,10 @@ namespace App.Fragments
         {
             FragmentCache.Instance.SaveFragmentParameter("BattleResultViewModel", viewModel);
 
-            var frag = new BattleResultFragment
+            return new BattleResultFragment
             {
                 Arguments = new Bundle()
             };
-
-            return frag;
         }
 
         /// <summary>

@@ -45,9 +45,7 @@ namespace App.Fragments
 
 		public static FavoriteFurtherInfosFragment NewInstance()
 		{
-			var fragment = new FavoriteFurtherInfosFragment();
-
-			return fragment;
+			return new FavoriteFurtherInfosFragment();
 		}
 
 		#endregion
@@ -155,8 +153,7 @@ namespace App.Fragments
 			// "no favourites" message.
 			if (furtherInfos != null)
 			{
-				var nbcPickCount = furtherInfos.Count();
-				if (nbcPickCount > 0)
+				if (furtherInfos.Count() > 0)
 				{
 					_listView.Visibility = ViewStates.Visible;
 					_noFavoriteFurtherInfosView.Visibility = ViewStates.Gone;

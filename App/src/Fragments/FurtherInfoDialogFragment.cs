@@ -35,8 +35,7 @@ namespace App.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.include_further_info_dialog, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.include_further_info_dialog, container, false);
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)

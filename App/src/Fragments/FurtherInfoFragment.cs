@@ -53,8 +53,7 @@ namespace App.Fragments
 		#region Factory methods
 		public static FurtherInfoFragment NewInstance()
 		{
-			var fragment = new FurtherInfoFragment();
-			return fragment;
+			return new FurtherInfoFragment();
 		}
 		#endregion
 

@@ -49,8 +49,7 @@ namespace App.Fragments
         public static QuestionFragment NewInstance(BaseStyles style)
         {
             FragmentCache.Instance.SaveFragmentParameter("QuestionViewModelStyle",style);
-            var questionFragment = new QuestionFragment { Arguments = new Android.OS.Bundle() };
-            return questionFragment;
+            return new QuestionFragment { Arguments = new Android.OS.Bundle() };
         }
         
         public QuestionFragment()
@@ -254,8 +253,7 @@ namespace App.Fragments
         {
             var row = new LinearLayout (Activity);
             row.Orientation = Orientation.Horizontal;
-            var lp = new LinearLayout.LayoutParams (LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
-            row.LayoutParameters = lp;
+            row.LayoutParameters = new LinearLayout.LayoutParams (LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
             
             return row;
         }

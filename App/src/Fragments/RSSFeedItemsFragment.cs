@@ -47,11 +47,9 @@ namespace App.Fragments
 		public static RSSFeedItemsFragment NewInstance(ViewModelBase viewModel)
 		{
 			// This key must match the one read in the constructor, or construction throws.
-			var savedParam = "RSSFeedItemsViewModel";
-			FragmentCache.Instance.SaveFragmentParameter(savedParam, viewModel);
+			FragmentCache.Instance.SaveFragmentParameter("RSSFeedItemsViewModel", viewModel);
 
-			var fragment = new RSSFeedItemsFragment {Arguments = new Bundle()};
-			return fragment;
+			return new RSSFeedItemsFragment {Arguments = new Bundle()};
 		}
 
 		#endregion

@@ -241,8 +241,7 @@ namespace App.Fragments
                 return;
             
             // A new adapter is built on every Ranking change instead of updating the existing one.
-            var adapter = new RanksAdapter(Activity, RankingViewModel.TopRanks, RankingViewModel.Ranking, _baseStyles);
-            _listView.Adapter = adapter;
+            _listView.Adapter = new RanksAdapter(Activity, RankingViewModel.TopRanks, RankingViewModel.Ranking, _baseStyles);
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace App.Fragments
 
 		public static UsefulLinksFragment NewInstance()
 		{
-			var fragment = new UsefulLinksFragment {Arguments = new Android.OS.Bundle()};
-			return fragment;
+			return new UsefulLinksFragment {Arguments = new Android.OS.Bundle()};
 		}
 
 		#endregion
