@@ -128,9 +128,7 @@ namespace App.Fragments
         {
             base.OnResume();
 
-            // The handler name mentions the options step, but it listens to the first step's view
-            // model.
-            _createAccountFragment.CreateAccountViewModel.AccountCreated += _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
+            _createAccountFragment.CreateAccountViewModel.AccountCreated += _createAccountFragment_CreateAccountViewModel_AccountCreated;
             _createAccountFragment.CreateAccountViewModel.FacebookLoggedIn += _createAccountFragment_CreateAccountViewModel_FacebookLoggedIn;
             _createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved += _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
         }
@@ -139,7 +137,7 @@ namespace App.Fragments
         {
             base.OnPause();
 
-            _createAccountFragment.CreateAccountViewModel.AccountCreated -= _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
+            _createAccountFragment.CreateAccountViewModel.AccountCreated -= _createAccountFragment_CreateAccountViewModel_AccountCreated;
             _createAccountFragment.CreateAccountViewModel.FacebookLoggedIn -= _createAccountFragment_CreateAccountViewModel_FacebookLoggedIn;
             _createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved -= _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
         }
@@ -147,7 +145,7 @@ namespace App.Fragments
         /// <summary>
         /// Step one done: keep the e-mail for the last step, then show the optional-info step.
         /// </summary>
-        void _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated(object sender, EventArgs e)
+        void _createAccountFragment_CreateAccountViewModel_AccountCreated(object sender, EventArgs e)
         {
             Email = _createAccountFragment.CreateAccountViewModel.AccountCreationInfoViewModel.Email;
             DisplayCreateAccountOptions();
