@@ -397,7 +397,7 @@ namespace App.Fragments
 		{
 			base.OnResume();
 
-			_loginFragment.LoginViewModel.FacebookLoggedIn += _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
+			_loginFragment.LoginViewModel.FacebookLoggedIn += _loginFragment_LoginViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved += _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
 			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated += _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
@@ -406,7 +406,7 @@ namespace App.Fragments
 		{
 			base.OnPause();
 
-			_loginFragment.LoginViewModel.FacebookLoggedIn -= _loginFragment_CreateAccountViewModel_FacebookLoggedIn;
+			_loginFragment.LoginViewModel.FacebookLoggedIn -= _loginFragment_LoginViewModel_FacebookLoggedIn;
 			_createAccountOptionsFragment.CreateAccountViewModel.OptionalInfosSaved -= _createAccountOptionsFragment_CreateAccountViewModel_OptionalInfosSaved;
 			_createAccountOptionsFragment.CreateAccountViewModel.AccountCreated -= _createAccountOptionsFragment_CreateAccountViewModel_AccountCreated;
 		}
@@ -416,7 +416,7 @@ namespace App.Fragments
             DisplayCreateAccountOptions();
         }
 
-		private void _loginFragment_CreateAccountViewModel_FacebookLoggedIn (object sender, EventArgs e)
+		private void _loginFragment_LoginViewModel_FacebookLoggedIn (object sender, EventArgs e)
 		{
 			var registrationInfo = new RegistrationInfo {IsRegistered = true};
 			Messenger.Default.Send(registrationInfo);
