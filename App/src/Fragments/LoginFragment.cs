@@ -138,7 +138,7 @@ namespace App.Fragments
             _forgotPasswordButton.Click += _forgotPasswordButton_Click;
             _usernameTextField.FocusChange += HandleUserNameTextChanged;
             _passwordTextField.FocusChange += HandlePasswordTextChanged;
-            LoginViewModel.LoginSucceed += _loginViewModel_LoginInSucceed;
+            LoginViewModel.LoginSucceed += LoginViewModel_LoginSucceed;
             LoginViewModel.LoginFail += LoginViewModel_LoginFail;
 
         }
@@ -150,7 +150,7 @@ namespace App.Fragments
             _forgotPasswordButton.Click -= _forgotPasswordButton_Click;
             _usernameTextField.FocusChange -= HandleUserNameTextChanged;
             _passwordTextField.FocusChange -= HandlePasswordTextChanged;
-            LoginViewModel.LoginSucceed -= _loginViewModel_LoginInSucceed;
+            LoginViewModel.LoginSucceed -= LoginViewModel_LoginSucceed;
             LoginViewModel.LoginFail -= LoginViewModel_LoginFail;
         }
         #endregion
@@ -160,7 +160,7 @@ namespace App.Fragments
         /// A successful login is announced as a RegistrationInfo message with IsRegistered set, for
         /// whatever listens on the default messenger.
         /// </summary>
-        private void _loginViewModel_LoginInSucceed(object sender, EventArgs e)
+        private void LoginViewModel_LoginSucceed(object sender, EventArgs e)
         {
             RegistrationInfo reg = new RegistrationInfo()
             {
