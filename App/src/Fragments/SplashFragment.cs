@@ -19,7 +19,7 @@ namespace App.Fragments
         private RelativeLayout _containerView;
         private ProgressBar _progressBar;
 
-        private SplashViewModel MyAppViewModel
+        private SplashViewModel SplashViewModel
         {
             get { return _viewModelBase as SplashViewModel; }
         }
@@ -48,7 +48,7 @@ namespace App.Fragments
             base.OnResume();
             // The load runs on a pool thread so it does not block the UI; resuming again starts
             // another load.
-            ThreadPool.QueueUserWorkItem(o => MyAppViewModel.LoadDataCommand.Execute(null));
+            ThreadPool.QueueUserWorkItem(o => SplashViewModel.LoadDataCommand.Execute(null));
         }
 
         protected override void ViewModelToView()
