@@ -29,7 +29,7 @@ namespace App.Fragments
 		RelativeLayout _progressLayout;
 		QuestionFragment _questionFragment;
 		RelativeLayout _body;
-		PowerManager.WakeLock _wl; 
+		PowerManager.WakeLock _wakeLock; 
         bool _paused;
         bool _waitingToStartQuiz;
         bool _isCountdownAnimationDone;
@@ -184,8 +184,8 @@ namespace App.Fragments
 			base.OnResume();
 			AnalyticsHelper.Instance.SendView("Battle", "Quiz", "");
 			var powerManager = (PowerManager)Activity.GetSystemService(Android.Content.Context.PowerService); 
-			_wl = powerManager.NewWakeLock(WakeLockFlags.ScreenDim, "PolitboxDim");               
-			_wl.Acquire();
+			_wakeLock = powerManager.NewWakeLock(WakeLockFlags.ScreenDim, "PolitboxDim");               
+			_wakeLock.Acquire();
             NotificationManager.Instance.PostponeMessages = true;
 
             // A deferred start replaces ResumeQuiz on this resume, and the flag is cleared so that
@@ -214,7 +214,7 @@ namespace App.Fragments
             _paused = true;
 
             BattleViewModel.PauseQuiz();
-            _wl.Release();
+            _wakeLock.Release();
 		}
 
 		protected override void ViewModelToView()
