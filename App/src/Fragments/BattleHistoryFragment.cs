@@ -24,7 +24,7 @@ namespace App.Fragments
     private LinearLayout _battleHistoryListLayout;
     private LinearLayout _battleHistoryEmptyLayout;
     private ListView _battleHistoryListView;
-    private BattleHistoryAdapter _battleHistroyAdapter;
+    private BattleHistoryAdapter _battleHistoryAdapter;
 
     private LinearLayout _wonLayout;
     private BaseTextView _wonTitleTextView;
@@ -69,8 +69,8 @@ namespace App.Fragments
       _battleHistoryListLayout = view.FindViewById<LinearLayout>(Resource.Id.BattleHistoryListLayout);
       _battleHistoryEmptyLayout = view.FindViewById<LinearLayout>(Resource.Id.BattleHistoryEmptyLayout);
       _battleHistoryListView = view.FindViewById<ListView>(Resource.Id.BattleHistoryListView);
-      _battleHistroyAdapter = new BattleHistoryAdapter(Activity);
-      _battleHistoryListView.Adapter = _battleHistroyAdapter;
+      _battleHistoryAdapter = new BattleHistoryAdapter(Activity);
+      _battleHistoryListView.Adapter = _battleHistoryAdapter;
 
       _wonLayout = view.FindViewById<LinearLayout>(Resource.Id.BattleStatisticWinsLayout);
       _wonTitleTextView = view.FindViewById<BaseTextView>(Resource.Id.BattleStatisticWinsTitleTextView);
@@ -103,7 +103,7 @@ namespace App.Fragments
       _view.SetBackgroundColor(_baseStyles.ColorBackgroundProfile.GetValue());
 
       //main list
-      _battleHistroyAdapter.Styles = BattleHistoryViewModel.Styles;
+      _battleHistoryAdapter.Styles = BattleHistoryViewModel.Styles;
 
       _battleHistoryEmptyLayout.SetBackgroundColor(_baseStyles.ColorBackground.GetValue());
 
@@ -248,8 +248,8 @@ namespace App.Fragments
 
     private void UpdateBattleHistoryList()
     {
-      _battleHistroyAdapter.Battles = BattleHistoryViewModel.Battles;
-      _battleHistroyAdapter.NotifyDataSetChanged();
+      _battleHistoryAdapter.Battles = BattleHistoryViewModel.Battles;
+      _battleHistoryAdapter.NotifyDataSetChanged();
       // Runs after NotifyDataSetChanged so the measured rows reflect the new data.
       SetListViewHeightBasedOnChildren(_battleHistoryListView);
     }
