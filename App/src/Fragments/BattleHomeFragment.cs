@@ -35,7 +35,7 @@ namespace App.Fragments
 		HomeButton _searchButton;
 		HomeButton _historyButton;
 		ListView _battleChallengeListView;
-		BattleOpenChallengeAdapter _battlePlayerAdapter;
+		BattleOpenChallengeAdapter _battleChallengeAdapter;
 		BaseTextView _battleChallengeTitle;
 		BaseTextView _emptyChallengeText; 
 		View _fillEmptySpaceView; 
@@ -125,8 +125,8 @@ namespace App.Fragments
 			_challengeCountTextView = view.FindViewById<BaseTextView>(Resource.Id.battle_main_challenge_count_text);  
 
 			_battleChallengeListView = view.FindViewById<ListView>(Resource.Id.battle_main_challenge_list); 
-			_battlePlayerAdapter = new BattleOpenChallengeAdapter(Activity);
-			_battleChallengeListView.Adapter = _battlePlayerAdapter;
+			_battleChallengeAdapter = new BattleOpenChallengeAdapter(Activity);
+			_battleChallengeListView.Adapter = _battleChallengeAdapter;
 
 			_fillEmptySpaceView = view.FindViewById<View>(Resource.Id.battle_main_fill_empty_space);
 				
@@ -177,7 +177,7 @@ namespace App.Fragments
 			base.OnPause();
 			// Starting a battle from the list is blocked while paused; UpdateIsReady turns it back
 			// on from IsReady.
-			_battlePlayerAdapter.CanPerformBattle = false;
+			_battleChallengeAdapter.CanPerformBattle = false;
 		}
 
 		public override void OnDestroy()
@@ -197,7 +197,7 @@ namespace App.Fragments
 			}
 			base.InitBaseStyles();
 
-			_battlePlayerAdapter.BaseStyles = _baseStyles;
+			_battleChallengeAdapter.BaseStyles = _baseStyles;
 			_battleChallengeTitle.SetBackgroundColor(_baseStyles.ColorSubHeaderBackground.GetValue());
 			_emptyChallengeText.SetBackgroundColor(_baseStyles.ColorBackgroundChallengeEven.GetValue());
 		}
@@ -272,7 +272,7 @@ namespace App.Fragments
 		{
 			// Battles can only be started from the list once the view model is ready; until then
 			// the whole scroll content is hidden.
-			_battlePlayerAdapter.CanPerformBattle = BattleHomeViewModel.IsReady;
+			_battleChallengeAdapter.CanPerformBattle = BattleHomeViewModel.IsReady;
 			_scrollView.Visibility = BattleHomeViewModel.IsReady ? ViewStates.Visible : ViewStates.Gone;
 		}
 
@@ -300,8 +300,8 @@ namespace App.Fragments
 				_emptyChallengeText.Visibility = ViewStates.Visible;
 			}  
 
-			_battlePlayerAdapter.BattleOpenChallenges = BattleHomeViewModel.BattleChallengeViewModels;
-			_battlePlayerAdapter.NotifyDataSetChanged();
+			_battleChallengeAdapter.BattleOpenChallenges = BattleHomeViewModel.BattleChallengeViewModels;
+			_battleChallengeAdapter.NotifyDataSetChanged();
 			// A ListView inside a ScrollView does not size itself to its rows, so its height is
 			// set from the measured rows after the data changes.
 			SetListViewHeightBasedOnChildren(_battleChallengeListView);
