@@ -151,22 +151,22 @@ namespace App.Fragments
 
 			//Icons
 			if (FurtherInfoViewModel.ShowLinkButton) {
-				var linkButtonDrawableResIid = _sourceButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonLinkDark : Resource.Drawable.ButtonLinkPure;
-				_sourceButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, linkButtonDrawableResIid), null, null, null);
+				var linkButtonDrawableResId = _sourceButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonLinkDark : Resource.Drawable.ButtonLinkPure;
+				_sourceButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, linkButtonDrawableResId), null, null, null);
 			}
 
 			// Each icon has a dark and a pure variant, chosen by whether the button draws dark
 			// text under the current styles, so the icon stays readable.
-			var shareButtonDrawableResIid = _shareButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonCaptureDark : Resource.Drawable.ButtonCapturePure;
-			_shareButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, shareButtonDrawableResIid), null, null, null);
+			var shareButtonDrawableResId = _shareButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonCaptureDark : Resource.Drawable.ButtonCapturePure;
+			_shareButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, shareButtonDrawableResId), null, null, null);
 
-			var toggleFavoriteButtonDrawableResIid = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonFavoriteDark : Resource.Drawable.ButtonFavoritePure;
-			_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResIid), null, null, null);
+			var toggleFavoriteButtonDrawableResId = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonFavoriteDark : Resource.Drawable.ButtonFavoritePure;
+			_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResId), null, null, null);
 
-			var nextQuestionButtonDrawableResIid = _nextQuestionButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonNextArrowDark : Resource.Drawable.ButtonNextArrowPure;
+			var nextQuestionButtonDrawableResId = _nextQuestionButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonNextArrowDark : Resource.Drawable.ButtonNextArrowPure;
 			// The next-question arrow goes in the end slot, after the text, while the other icons
 			// go in the start slot.
-			_nextQuestionButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (null, null, ContextCompat.GetDrawable (Activity, nextQuestionButtonDrawableResIid), null);
+			_nextQuestionButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (null, null, ContextCompat.GetDrawable (Activity, nextQuestionButtonDrawableResId), null);
 		}
 
 		public override void RegisterUIEventListeners()
@@ -228,13 +228,13 @@ namespace App.Fragments
 		{
 			if (FurtherInfoViewModel.IsFavorite)
 			{
-				var toggleFavoriteButtonDrawableResIid = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonFavoriteDark : Resource.Drawable.ButtonFavoritePure;
-				_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResIid), null, null, null);
+				var toggleFavoriteButtonDrawableResId = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonFavoriteDark : Resource.Drawable.ButtonFavoritePure;
+				_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResId), null, null, null);
 			}
 			else
 			{
-				var toggleFavoriteButtonDrawableResIid = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonUnfavoriteDark : Resource.Drawable.ButtonUnfavoritePure;
-				_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResIid), null, null, null);
+				var toggleFavoriteButtonDrawableResId = _toggleFavoriteButton.IsButtonDarkText(_baseStyles) ? Resource.Drawable.ButtonUnfavoriteDark : Resource.Drawable.ButtonUnfavoritePure;
+				_toggleFavoriteButton.SetCompoundDrawablesRelativeWithIntrinsicBounds (ContextCompat.GetDrawable (Activity, toggleFavoriteButtonDrawableResId), null, null, null);
 			}
 
 			_toggleFavoriteButton.Text = FurtherInfoViewModel.ToggleFavoriteButtonText;
