@@ -188,10 +188,10 @@ namespace App.Fragments
         /// </summary>
         private void UpdateIsFavorite()
         {
-            var oldIconDrawable = ContextCompat.GetDrawable(Activity, Resource.Drawable.icon_star_iconless);
-            var newIconDrawable = ContextCompat.GetDrawable(Activity, Resource.Drawable.icon_star);
+            var unfavoriteIconDrawable = ContextCompat.GetDrawable(Activity, Resource.Drawable.icon_star_iconless);
+            var favoriteIconDrawable = ContextCompat.GetDrawable(Activity, Resource.Drawable.icon_star);
 
-            _toggleFavoriteButton.SetDrawable(FavoriteFurtherInfoViewModel.IsFavorite ? newIconDrawable : oldIconDrawable);
+            _toggleFavoriteButton.SetDrawable(FavoriteFurtherInfoViewModel.IsFavorite ? favoriteIconDrawable : unfavoriteIconDrawable);
             _toggleFavoriteButton.Text = FavoriteFurtherInfoViewModel.ToggleFavoriteButtonText;
         }
 
