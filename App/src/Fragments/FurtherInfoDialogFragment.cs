@@ -67,9 +67,9 @@ namespace App.Fragments
 
             var furtherInfoFragment = FurtherInfoFragment.NewInstance();
 
-            var childManager = ChildFragmentManager.BeginTransaction();
-            childManager.Add(Resource.Id.include_further_info_dialog, furtherInfoFragment);
-            childManager.Commit();
+            var transaction = ChildFragmentManager.BeginTransaction();
+            transaction.Add(Resource.Id.include_further_info_dialog, furtherInfoFragment);
+            transaction.Commit();
         }
     }
 }
