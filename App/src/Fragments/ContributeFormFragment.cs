@@ -42,8 +42,8 @@ namespace App.Fragments
         private BaseTextView _showUsernameDescriptionTextView;
         private Android.Support.V7.Widget.SwitchCompat _showUsernameSwitch;
 
-        private BaseTextView _emailAdressLabelTextView;
-        private BaseEditText _emailAdressField;
+        private BaseTextView _emailAddressLabelTextView;
+        private BaseEditText _emailAddressField;
 
         private Button _submitButton;
 
@@ -115,10 +115,10 @@ namespace App.Fragments
             _showUsernameDescriptionTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeShowUsernameDescriptionTextView);
             _showUsernameDescriptionTextView.Text = Core.TogetherStrings.Localize("ContributeShowUsernameDescription");
 
-            _emailAdressLabelTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeEmailAddressLabelTextView);
-            _emailAdressLabelTextView.Text = Core.TogetherStrings.Localize("ContributeEmailAddressTitle");
-            _emailAdressField = (BaseEditText)view.FindViewById(Resource.Id.ContributeEmailAddressEditText);
-            _emailAdressField.Hint = Core.TogetherStrings.Localize("ContributeEmailAddressPlaceholder");
+            _emailAddressLabelTextView = (BaseTextView)view.FindViewById(Resource.Id.ContributeEmailAddressLabelTextView);
+            _emailAddressLabelTextView.Text = Core.TogetherStrings.Localize("ContributeEmailAddressTitle");
+            _emailAddressField = (BaseEditText)view.FindViewById(Resource.Id.ContributeEmailAddressEditText);
+            _emailAddressField.Hint = Core.TogetherStrings.Localize("ContributeEmailAddressPlaceholder");
 
             _submitButton = (Button)view.FindViewById(Resource.Id.ContributeSubmitButton);
             _submitButton.Text = Core.TogetherStrings.Localize("ContributeSubmitButtonTitle");
@@ -131,15 +131,15 @@ namespace App.Fragments
             {
                 _showUsernameField.Visibility = ViewStates.Visible;
 
-                _emailAdressLabelTextView.Visibility = ViewStates.Gone;
-                _emailAdressField.Visibility = ViewStates.Gone;
+                _emailAddressLabelTextView.Visibility = ViewStates.Gone;
+                _emailAddressField.Visibility = ViewStates.Gone;
             }
             else
             {
                 _showUsernameField.Visibility = ViewStates.Gone;
 
-                _emailAdressLabelTextView.Visibility = ViewStates.Visible;
-                _emailAdressField.Visibility = ViewStates.Visible;
+                _emailAddressLabelTextView.Visibility = ViewStates.Visible;
+                _emailAddressField.Visibility = ViewStates.Visible;
             }
 
             // Restored values go into the view model, not the widgets. GetBoolean yields false
@@ -164,7 +164,7 @@ namespace App.Fragments
             // the view model only on focus change. Text typed since the last focus change would
             // otherwise be lost.
             outState.PutString(QUESTION_KEY, _questionField.Text);
-            outState.PutString(EMAIL_ADDRESS_KEY, _emailAdressField.Text);
+            outState.PutString(EMAIL_ADDRESS_KEY, _emailAddressField.Text);
             outState.PutBoolean(SHOW_USERNAME_KEY, _showUsernameSwitch.Checked);
         }
 
@@ -176,7 +176,7 @@ namespace App.Fragments
             _questionField.FocusChange += QuestionFieldTextChanged;
             _imagePicker.Click += ImagePickerClicked;
             _showUsernameSwitch.CheckedChange += ShowUsernameSwitchValueChanged;
-            _emailAdressField.FocusChange += EmailAdressFieldTextChanged;
+            _emailAddressField.FocusChange += EmailAddressFieldTextChanged;
             _submitButton.Click += SubmitButtonClicked;
 
             // Every subscription here needs its matching removal in UnRegisterUIEventListeners, or
@@ -191,7 +191,7 @@ namespace App.Fragments
             _questionField.FocusChange -= QuestionFieldTextChanged;
             _imagePicker.Click -= ImagePickerClicked;
             _showUsernameSwitch.CheckedChange -= ShowUsernameSwitchValueChanged;
-            _emailAdressField.FocusChange -= EmailAdressFieldTextChanged;
+            _emailAddressField.FocusChange -= EmailAddressFieldTextChanged;
             _submitButton.Click -= SubmitButtonClicked;
 
             ContributeViewModel.UserQuestionSubmissionSucceed -= UserQuestionSubmissionSucceed;
@@ -207,7 +207,7 @@ namespace App.Fragments
             _showUsernameSwitch.Checked = ContributeViewModel.ShowUsername;
 
             _questionField.Validator = ContributeViewModel.QuestionNameValidator;
-            _emailAdressField.Validator = ContributeViewModel.EmailAddressValidator;
+            _emailAddressField.Validator = ContributeViewModel.EmailAddressValidator;
         }
 
         public override void OnActivityResult(int requestCode, int resultCode, Intent data)
@@ -245,11 +245,11 @@ namespace App.Fragments
 
             // StreamReader only wraps the stream, and the bytes are copied from BaseStream
             // undecoded.
-            using (var streamCamera = new StreamReader(Activity.ContentResolver.OpenInputStream(imageFileUri)))
+            using (var imageStreamReader = new StreamReader(Activity.ContentResolver.OpenInputStream(imageFileUri)))
             {
                 using (var memStream = new MemoryStream())
                 {
-                    streamCamera.BaseStream.CopyTo(memStream);
+                    imageStreamReader.BaseStream.CopyTo(memStream);
                     bitmapData = memStream.ToArray();
                 }
             }
@@ -305,9 +305,9 @@ namespace App.Fragments
             ContributeViewModel.ShowUsername = e.IsChecked;
         }
 
-        private void EmailAdressFieldTextChanged(object sender, View.FocusChangeEventArgs e)
+        private void EmailAddressFieldTextChanged(object sender, View.FocusChangeEventArgs e)
         {
-            ContributeViewModel.EmailAdress = _emailAdressField.Text;
+            ContributeViewModel.EmailAdress = _emailAddressField.Text;
         }
 
         private void SubmitButtonClicked(object sender, EventArgs e)
