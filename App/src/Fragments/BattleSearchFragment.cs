@@ -197,14 +197,14 @@ namespace App.Fragments
         _battleSearchViewModel.SearchBattlePlayerCommand.Execute(null);
 
         InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
-        imm.HideSoftInputFromWindow(_searchText.WindowToken, 0);
+        imm.HideSoftInputFromWindow(_searchText.WindowToken, HideSoftInputFlags.None);
       }
       else
       {
         _battleSearchViewModel.InitSearch();
 
         InputMethodManager imm = (InputMethodManager)Activity.GetSystemService(Context.InputMethodService);
-        imm.HideSoftInputFromWindow(_searchText.WindowToken, 0);
+        imm.HideSoftInputFromWindow(_searchText.WindowToken, HideSoftInputFlags.None);
       }
 
       // Each search or reset returns the list to the top, so the scroll listener measures against

@@ -105,11 +105,11 @@ namespace App.Fragments
 
 		private void OnItemClick(object sender, AdapterView.ItemClickEventArgs itemClickEventArgs)
 		{
-			// Only items of Type 0 map to a favourite. Other types, such as topic rows from the
-			// adapter, ignore clicks.
+			// Only items of type TYPE_FAVORITE_FURTHER_INFO map to a favourite. Other types, such as
+			// topic rows from the adapter, ignore clicks.
 			var adapterItem = (FavoriteFurtherInfosAdapter.FavoriteFurtherInfosAdapterItem)_adapter.GetItem(itemClickEventArgs.Position);
 
-			if (adapterItem.Type == 0) {
+			if (adapterItem.Type == FavoriteFurtherInfosAdapter.TYPE_FAVORITE_FURTHER_INFO) {
 				FavoriteFurtherInfosViewModel.SelectFavoriteFurtherInfoCommand.Execute (adapterItem.GetFavoriteFurtherInfo ());
 			}
 		}
