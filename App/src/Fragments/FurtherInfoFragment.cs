@@ -61,14 +61,14 @@ namespace App.Fragments
 		{
 			// Throws FragmentsViewModelException when nothing usable is cached. A missing style
 			// entry is not checked here and leaves _baseStyles null.
-			_viewModelBase = FragmentCache.Instance.GetFragmentParameter("FurtherInfoViewModel") as FurtherInfoViewModel;
+			_viewModelBase = FragmentCache.Instance.GetFragmentParameter(FurtherInfoDialogFragment.FURTHER_INFO_VIEW_MODEL_KEY) as FurtherInfoViewModel;
 
 			if (_viewModelBase == null)
 			{
 				throw new FragmentsViewModelException(typeof(FurtherInfoFragment).Name);
 			}
 
-			_baseStyles = FragmentCache.Instance.GetFragmentParameter("QuestionInfoStyles") as App.Core.Styles.BaseStyles;
+			_baseStyles = FragmentCache.Instance.GetFragmentParameter(FurtherInfoDialogFragment.BASE_STYLES_KEY) as App.Core.Styles.BaseStyles;
 		}
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
