@@ -107,21 +107,21 @@ namespace App.Core.Model
 
             if (attempts.Count > 0)
             {
-                foreach (var level in attempts)
+                foreach (var attempt in attempts)
                 {
                     try
                     {
-                        var response = await Api.Instance.SaveLevelAttempt(level);
+                        var response = await Api.Instance.SaveLevelAttempt(attempt);
 
                         // Only a Created response proves the server stored it. Other failures keep
                         // the attempt for a later retry.
                         if (response.StatusCode == System.Net.HttpStatusCode.Created)
-                            await level.Delete();
+                            await attempt.Delete();
                     }
                     catch(Exception exception)
                     {
                         if (exception is ApiValidationException)
-                           await level.Delete(); //throw away invalid level attempts that won't be accepted after reconnect
+                           await attempt.Delete(); //throw away invalid level attempts that won't be accepted after reconnect
                     } 
                 }
             }

@@ -62,11 +62,11 @@ namespace App.Core.Model
 
 			foreach (var level in Levels) {
 
-				var ls = serverLevelStates.Find (a => a.Level == level.Id) ?? new LevelAchievement ();
+				var levelState = serverLevelStates.Find (a => a.Level == level.Id) ?? new LevelAchievement ();
 
-				ls.Level = level.Id;
+				levelState.Level = level.Id;
 
-				levelStates.Add (ls);
+				levelStates.Add (levelState);
 			}
 
 			return levelStates;
