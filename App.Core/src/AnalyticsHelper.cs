@@ -58,9 +58,7 @@ namespace App.Core
                 url += "/"+name;
             }
 
-            var lowerCasedUrl = url.ToLower();
-
-            _netMetrixTracker.Track (lowerCasedUrl);
+            _netMetrixTracker.Track (url.ToLower());
 		}
 
 		/// <summary>

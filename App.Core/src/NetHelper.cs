@@ -25,7 +25,7 @@ namespace App.Core
 		/// </summary>
 		public bool IsUrlValid (string url)
 		{
-			Uri uri = null;
+			Uri uri;
 			return Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
 		}
 	}

@@ -20,8 +20,7 @@ namespace App.Core.Model
 			if (string.IsNullOrWhiteSpace (lang))
 				lang = Locale.Instance.CultureInfo.Name;
 
-            string file = "";
-            file = "countries_";
+            string file = "countries_";
             file += lang;
             file += ".json";
 

@@ -51,9 +51,8 @@ namespace App.Core.Model
                 {
                     if (opinion.StopDate != null)
                     {
-                        DateTime today = DateTime.Now;
                         // StopDate is compared with local time; a null StopDate never expires.
-                        return opinion.StopDate < today;
+                        return opinion.StopDate < DateTime.Now;
                     }
 
                     return false;

@@ -58,8 +58,6 @@ namespace App.Core.Model
 			var levelStates = new List<LevelAchievement> ();
 			var serverLevelStates = await Api.Instance.GetLevelStates (Id);
 
-			var firstLevelState = Levels.Count > 0 ? Levels [0] : null;
-
 			foreach (var level in Levels) {
 
 				var levelState = serverLevelStates.Find (a => a.Level == level.Id) ?? new LevelAchievement ();

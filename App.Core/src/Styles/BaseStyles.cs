@@ -428,8 +428,7 @@ namespace App.Core.Styles
             // The tertiary pick uses the requested enum values, not the colours actually applied,
             // so an unlisted value can change the tertiary even when the applied colours look the
             // same.
-            var tertiary = FindTertiaryColor(primary, secondary);
-            schema.SetTertiaryColors(tertiary);
+            schema.SetTertiaryColors(FindTertiaryColor(primary, secondary));
             
             return schema;
         }
