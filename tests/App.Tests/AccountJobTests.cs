@@ -9,7 +9,7 @@ using Xunit.Abstractions;
 
 namespace App.Tests
 {
-	/// <summary>The account jobs (issue 8): log in, sign up, Facebook, sign-in errors, profile, each from the first start with English chosen.</summary>
+	/// <summary>The account jobs: log in, sign up, Facebook, sign-in errors, profile, each from the first start with English chosen.</summary>
 	[Collection ("Singletons")]
 	public class AccountJobTests
 	{

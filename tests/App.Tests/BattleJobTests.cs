@@ -18,7 +18,7 @@ using Xunit.Abstractions;
 
 namespace App.Tests
 {
-	/// <summary>The battle jobs (issue 10) from Home against a fresh stubs/Server, each player on a phone of their own,
+	/// <summary>The battle jobs from Home against a fresh stubs/Server, each player on a phone of their own,
 	/// signed in through User.LoginUser; then the rules the duel rests on.</summary>
 	[Collection ("Singletons")]
 	public class BattleJobTests

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace App.Tests
 {
-	/// <summary>The solo quiz (issue 7): topics, a topic's levels, playing a level, further info and the result, then the rules they rest on.</summary>
+	/// <summary>The solo quiz: topics, a topic's levels, playing a level, further info and the result, then the rules they rest on.</summary>
 	[Collection ("Singletons")]
 	public class QuizJobTests
 	{
